@@ -34,18 +34,17 @@ public class Achievement {
     /// The rules list is kept by reference, not copied, so later edits by the caller change this
     /// achievement.
     /// </summary>
-    public Achievement(string achievementId, string achievementNameKey, List<AchievementRule> rules, string parameters, string bonusKey, string descriptionKey, int targetCount,
-                        string imageName, int imageIdx, bool reportable) {
+    public Achievement(string achievementId, string achievementNameKey, List<AchievementRule> rules, string parameters, string bonusKey, string descriptionKey,
+                        string section, int spriteIndex = 0, bool isAchieved = true) {
         this.achievementId = achievementId;
         this.achievementNameKey = achievementNameKey;
         this.rules = rules;
         this.parameters = parameters;
         this.bonusKey = bonusKey;
         this.descriptionKey = descriptionKey;
-        this.targetCount = targetCount;
-        this.imageName = imageName;
-        this.imageIdx = imageIdx;
-        this.reportable = reportable;
+        this.imageName = section;
+        this.imageIdx = spriteIndex;
+        this.reportable = isAchieved;
 
         // Display texts are looked up once here, so they stay in the language active at
         // construction time.

@@ -236,13 +236,13 @@ public class AchievementsController : MonoBehaviour
         List<AchievementRule> rules = achievement.rules;
         foreach (AchievementRule rule in rules)
         {
-            if (rule.operation != AchievementOperations.EQUALS && rule.operation != AchievementOperations.GREATER)
+            if (rule.operation != AchievementRule.OPERATION_EQUALS && rule.operation != AchievementRule.OPERATION_GREATER)
             {
                 continue;
             }
             string statName = rule.field;
             long ruleValue = rule.value;
-            ruleValue = rule.operation == AchievementOperations.EQUALS ? ruleValue : ruleValue + 1;
+            ruleValue = rule.operation == AchievementRule.OPERATION_EQUALS ? ruleValue : ruleValue + 1;
             long statValue = statsManager.achievementStats.ContainsKey(statName) ? statsManager.achievementStats[statName] : 0;
 
             if (ruleValue > statValue)

@@ -49,7 +49,7 @@ public class AchievementsManager : MonoBehaviour {
 		Debug.Log ("checkAchievementRule");
 		Debug.Log (rule);
 		if (!statsManager.achievementStats.ContainsKey(rule.field)) {
-			if (Equals (AchievementOperations.EXISTS, rule.operation)) {
+			if (Equals (AchievementRule.OPERATION_EXISTS, rule.operation)) {
 				Debug.Log ("No field, operation=EXISTS");
 				return rule.invert;
 			} else {
@@ -62,13 +62,13 @@ public class AchievementsManager : MonoBehaviour {
 		bool passed = false;
 		// EXISTS on a stat that is present leaves passed false, so it passes only when inverted.
 		switch (rule.operation) {
-		case AchievementOperations.EQUALS:
+		case AchievementRule.OPERATION_EQUALS:
 			passed = currentValue.Equals (requiredValue);
 			break;
-		case AchievementOperations.GREATER:
+		case AchievementRule.OPERATION_GREATER:
 			passed = currentValue > requiredValue;
 			break;
-		case AchievementOperations.LESS:
+		case AchievementRule.OPERATION_LESS:
 			passed = currentValue < requiredValue;
 			break;
 		}
