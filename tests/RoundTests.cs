@@ -47,4 +47,100 @@ public class RoundTests {
 		Assert.Equal ((int)game.score, PlayerPrefs.GetInt (GameController.HIGHSCORE_PARAM_KEY));
 		Game.noErrors ();
 	}
+
+	/// <summary>Colours the board: a checkerboard of green and pink with no group, and blue where given.</summary>
+	static void paint (params (int x, int y)[] blue) {
+		for (int x = 0; x < 6; x++) {
+			for (int y = 0; y < 8; y++) {
+				game.setTotemType (game.totems [x, y], blue.Contains ((x, y)) ? 0 : 1 + (x + y) % 2);
+			}
+		}
+	}
+
+	static (int, int)[] cells (int fromX, int fromY, int width, int height) {
+		return Enumerable.Range (0, width * height).Select (i => (fromX + i % width, fromY + i / width)).ToArray ();
+	}
+
+	static long stat (string key) {
+		var stats = Game.find<StatsManager> ("Stats").achievementStats;
+		return stats.ContainsKey (key) ? stats [key] : 0;
+	}
+
+	[Fact]
+	public void aLonePieceSelectsNothingAndNoGroupMeansNoMove () {
+		Game g = newRound ();
+		paint ();
+		Assert.False (game.hasMove ());
+		g.run ("send Totem0_0 OnMouseDown");
+		Assert.False (game.totems [0, 0].markedToDestroy);
+		Assert.Equal ("0", Game.find<UnityEngine.UI.Text> ("GroupSize").text);
+		paint ((5, 7), (5, 6));
+		Assert.True (game.hasMove ());
+	}
+
+	[Fact]
+	public void scoreIsTheSquareOfTheGroupTimesTheStoredMultipliers () {
+		Game g = newRound (("net.prilenix.totemos.score.multiplier.blue", 0.5f), ("net.prilenix.totemos.score.multiplier.league", 0.25f),
+			("net.prilenix.totemos.score.multiplier.group20plus", 3f));
+		paint (cells (0, 0, 2, 1));
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 3");
+		Assert.Equal (4 * 1.5f * 1.25f, game.score);
+		paint (cells (0, 0, 6, 3).Concat (cells (0, 3, 2, 1)).ToArray ());
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 3");
+		Assert.Equal (7.5f + 400 * 1.5f * 3 * 1.25f, game.score);
+		Assert.Equal (1, stat ("achievements.group20plus"));
+	}
+
+	[Fact]
+	public void groupsOfMoreThanFiveGiveMovesBackAndFiguresAreCounted () {
+		Game g = newRound ();
+		paint (cells (0, 0, 6, 1));
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 3");
+		Assert.Equal (10 - 1 + 1, game.moves);
+		Assert.Equal (1, stat ("achievements.figures.line"));
+		Assert.Equal (1, stat ("achievements.figures.hline"));
+		Assert.Equal (6, stat ("achievements.destroyed.blue"));
+		paint (cells (2, 2, 2, 2));
+		g.run ("send Totem2_2 OnMouseDown", "send Totem2_2 OnMouseDown", "wait 3");
+		Assert.Equal (1, stat ("achievements.figures.quad"));
+		paint ((4, 4), (5, 4), (4, 5));
+		g.run ("send Totem4_4 OnMouseDown", "send Totem4_4 OnMouseDown", "wait 3");
+		Assert.Equal (1, stat ("achievements.figures.angle"));
+		paint (cells (1, 0, 1, 8));
+		g.run ("send Totem1_0 OnMouseDown", "send Totem1_0 OnMouseDown", "wait 3");
+		Assert.Equal (1, stat ("achievements.figures.vline"));
+		Assert.Equal (10 - 4 + 1 + 3, game.moves);
+	}
+
+	[Fact]
+	public void theHighScoreEffectShowsOnceAndWonAchievementsAreRewarded () {
+		Game g = newRound ((GameController.HIGHSCORE_PARAM_KEY, 3), ("net.prilenix.totemos.stats." + StatsManager.TOTAL_GAMES, "9"),
+			(GameController.START_MOVES_COUNT_PARAM_KEY, 2), (GameController.START_MOVES_COUNT_PARAM_KEY + ".initialized", 1));
+		GameObject effect = Game.find<Animator> ("HighScore").gameObject;
+		paint (cells (0, 0, 2, 1));
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown");
+		Assert.True (effect.activeSelf);
+		g.run ("wait 3");
+		Assert.False (effect.activeSelf);
+		paint (cells (0, 0, 2, 1));
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 0.5");
+		Assert.False (effect.activeSelf);
+		g.run ("wait 4");
+		Assert.True (game.shareAchievement);
+		Assert.Contains ("AchievementIcon(Clone): [Marks_0]", g.run ("show").output ());
+		Assert.Equal (3, PlayerPrefs.GetInt (GameController.START_MOVES_COUNT_PARAM_KEY));
+		Assert.NotEqual (string.Empty, PlayerPrefs.GetString ("YOUR_ACHIEVEMENT_ID_49.date", string.Empty));
+	}
+
+	[Fact]
+	public void groupsPlayTheirIdleAnimationAfterAWhileWithoutATap () {
+		Game g = newRound ();
+		bool animated = false;
+		for (int i = 0; i < 20 && !animated; i++) {
+			g.run ("wait 1");
+			animated = game.totems.Cast<Totem> ().Any (t => t.animationRenderer.enabled);
+		}
+		Assert.True (animated);
+		Game.noErrors ();
+	}
 }
