@@ -186,6 +186,6 @@ public class GameStateManager {
 			string ns = key + "=" + stats [key] + ";";
 			res += ns;
 		}
-		return res;
+		return res.TrimEnd (';');
 	}
 }

@@ -87,6 +87,7 @@ public class OptionsController : MonoBehaviour {
 		// The start-moves count is saved only here; closing the popup discards an edited value and
 		// does not restore the shown text.
 		PlayerPrefs.SetInt (GameController.START_MOVES_COUNT_PARAM_KEY, startMoves);
+		PlayerPrefs.SetInt (GameController.START_MOVES_COUNT_PARAM_KEY + ".initialized", 1);
 
 
 		hide ();

@@ -3,6 +3,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,10 +12,18 @@ using Xunit;
 
 class Game {
 	readonly StringWriter screen = new StringWriter ();
+	readonly StringWriter log = new StringWriter ();
+	internal readonly string data;
 
 	/// <summary>Starts the game at a scene on a new data folder; prefs are written before the start.</summary>
-	internal Game (string scene = "Scenes/Logo", bool online = true, params (string key, object value)[] prefs) {
-		string data = Path.Combine (Path.GetTempPath (), "totem-tests", Guid.NewGuid ().ToString ("N"));
+	internal Game (string scene = "Scenes/Logo", bool online = true, params (string key, object value)[] prefs)
+		: this (Path.Combine (Path.GetTempPath (), "totem-tests", Guid.NewGuid ().ToString ("N")), scene, online, prefs) {
+	}
+
+	/// <summary>Starts the game again on the data folder of an earlier start.</summary>
+	internal Game (string data, string scene, bool online, params (string key, object value)[] prefs) {
+		this.data = data;
+		restartStatics ();
 		Environment.SetEnvironmentVariable ("GAME_DATA", data);
 		Environment.SetEnvironmentVariable ("GAME_OFFLINE", null);
 		Commands.start (null);
@@ -29,7 +39,23 @@ class Game {
 			}
 		}
 		Runtime.screen = screen;
+		Console.SetError (log);
 		Runtime.build (scene);
+	}
+
+	static Dictionary<FieldInfo, object> statics;
+
+	/// <summary>The game's static fields as a new process has them: taken at the first start, put back at each.</summary>
+	static void restartStatics () {
+		var fields = typeof (GameController).Assembly.GetTypes ().Where (t => !t.IsGenericTypeDefinition)
+			.SelectMany (t => t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			.Where (f => !f.IsLiteral && !f.IsInitOnly);
+		if (statics == null) {
+			statics = fields.ToDictionary (f => f, f => f.GetValue (null));
+		}
+		foreach (var s in statics) {
+			s.Key.SetValue (null, s.Value);
+		}
 	}
 
 	internal Game run (params string[] commands) {
@@ -43,6 +69,13 @@ class Game {
 	internal string output () {
 		string s = screen.ToString ();
 		screen.GetStringBuilder ().Clear ();
+		return s;
+	}
+
+	/// <summary>What the game logged since the last call.</summary>
+	internal string logged () {
+		string s = log.ToString ();
+		log.GetStringBuilder ().Clear ();
 		return s;
 	}
 
