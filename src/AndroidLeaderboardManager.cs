@@ -110,8 +110,9 @@ public class AndroidLeaderboardManager : MonoBehaviour
                 league.available = league.startPos < getPlayersCount() + 1;
                 leagues.Add(league);
                 Debug.Log("LEAGUE: " + i + " " + league.startPos + " " + league.count);
-                // The myLeague check keeps the first league whose range contains the position.
-                if (getMyPosition() >= league.startPos && getMyPosition() < league.startPos + league.count && myLeague == -1)
+                // The myLeague check keeps the first league whose range contains the position; the
+                // last league also takes the remainder past it, which it is widened to below.
+                if (getMyPosition() >= league.startPos && (getMyPosition() < league.startPos + league.count || i == activeLeaguesCount - 1) && myLeague == -1)
                 {
                     myLeague = i;
                     Debug.Log("myLeague: " + myLeague);
