@@ -121,7 +121,7 @@ namespace UnityEngine {
 			for (int i = 0; i < ps.Length; i++) {
 				object v = i < args.Length ? args [i] : null;
 				if (v is string && ps [i].ParameterType != typeof (string) && ps [i].ParameterType != typeof (object)) {
-					v = ps [i].ParameterType == typeof (GameObject) ? find ((string)v)
+					v = ps [i].ParameterType == typeof (GameObject) ? find ((string)v) ?? allObjects ().FirstOrDefault (o => o.name == (string)v)
 						: Convert.ChangeType (v, ps [i].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				values [i] = v;
