@@ -50,8 +50,7 @@ public class LeaderBoardItem : MonoBehaviour {
         userId = src.userId;
         me = src.me;
         positionText.text = string.Empty + position;
-        // Uses this object's own name, not the source's.
-        setNameText(name);
+        setNameText(src.name);
         scoreText.text = score;
         highlight.gameObject.SetActive(me);
     }

@@ -51,17 +51,20 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
     private string myUserId;
     private Dictionary<string, LeaderBoardItem> players;
     private List<string /*string achievement id*/> leagueAchievementIds = new List<string> {
-        "net.prilenix.totemos.achievements.league1",
-        "net.prilenix.totemos.achievements.league2",
-        "net.prilenix.totemos.achievements.league3",
-        "net.prilenix.totemos.achievements.league4",
-        "net.prilenix.totemos.achievements.league5",
-        "net.prilenix.totemos.achievements.league6"
+        "league1",
+        "league2",
+        "league3",
+        "league4",
+        "league5",
+        "league6"
     };
 
     // Use this for initialization
     void Start() {
         leagueButtonsSpriteList = Resources.LoadAll<Sprite>(LEAGUE_BUTTONS_SPRITE_LIST_PATH);
+        if (leaderBoardProvider == null) {
+            leaderBoardProvider = new GCLeaderBoardProvider(this);
+        }
         leaderBoardProvider.init();
     }
 
@@ -82,15 +85,12 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
             league.available = league.startPos < getPlayersCount() + 1;
             leagues.Add(league);
             Debug.Log("LEAGUE: " + i + " " + league.startPos + " " + league.count);
-            // myLeague stays -1 when getMyPosition falls in no range, for example in the remainder
-            // past the last league before it is widened below.
-            if (getMyPosition() >= league.startPos && getMyPosition() < league.startPos + league.count && myLeague == -1) {
+            // The last league also takes the remainder past it, which it is widened to below.
+            if (getMyPosition() >= league.startPos && (getMyPosition() < league.startPos + league.count || i == activeLeaguesCount - 1) && myLeague == -1) {
                 myLeague = i;
                 Debug.Log("myLeague: " + myLeague);
             }
         }
-        // This runs before the last league is widened, so a player in the remainder reaches it
-        // with -1 and leagueAchievementIds[-1] throws.
         checkLeagueAchievements(myLeague);
         // Integer division leaves a remainder of fewer than six players; it goes to the last
         // league, e.g. 100 players gives six leagues of 16 and the last one grows to 20.

@@ -55,10 +55,13 @@ namespace UnityEngine.SocialPlatforms.Impl {
 	}
 
 	public class LocalUser : UserProfile, ILocalUser {
+		public LocalUser () {
+			player = Players.me;
+		}
+
 		public bool authenticated { get; private set; }
 
 		public void Authenticate (Action<bool> callback) {
-			player = Players.me;
 			authenticated = true;
 			callback (true);
 		}
