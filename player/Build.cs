@@ -127,10 +127,13 @@ static class Build {
 		return a;
 	}
 
-	/// <summary>Made first, so its texts are loaded before the others start.</summary>
-	internal static LanguageManager language () {
+	/// <summary>What every screen starts with: the language manager first, so its texts are loaded before the others start, the camera and the audio.</summary>
+	internal static LanguageManager screen (string soundtrack) {
 		toLocalize.Clear ();
-		return add<LanguageManager> ("LanguageManager");
+		LanguageManager language = add<LanguageManager> ("LanguageManager");
+		camera ();
+		audio (soundtrack);
+		return language;
 	}
 
 	/// <summary>Hands the language manager every %KEY% text made since.</summary>

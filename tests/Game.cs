@@ -79,6 +79,13 @@ class Game {
 		return s;
 	}
 
+	/// <summary>The players file the game services hold from the next start on: one player a line.</summary>
+	internal static void players (IEnumerable<string> lines) {
+		string file = Path.GetTempFileName ();
+		File.WriteAllLines (file, lines);
+		Environment.SetEnvironmentVariable ("GAME_PLAYERS", file);
+	}
+
 	internal static T find<T> (string name) where T : Component {
 		return Runtime.allObjects ().First (o => o.name == name).GetComponent<T> ();
 	}

@@ -1,6 +1,5 @@
 // The Game Center leaderboards: the league board with its pages, and the plain high-score list.
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,11 +9,9 @@ public class LeaderBoardTests : IDisposable {
 
 	/// <summary>Players ranked 1 to count; the local player holds the given rank; every third one has a photo.</summary>
 	static void players (int count, int localRank) {
-		string file = Path.GetTempFileName ();
-		File.WriteAllLines (file, Enumerable.Range (1, count).Select (r => r == localRank
+		Game.players (Enumerable.Range (1, count).Select (r => r == localRank
 			? "id=local;name=Me;score=" + (100 * (count - r) + 50)
 			: "id=p" + r + ";name=Player " + r + ";score=" + (100 * (count - r) + 50) + (r % 3 == 0 ? ";icon=http://photos.local/p.png" : string.Empty)));
-		Environment.SetEnvironmentVariable ("GAME_PLAYERS", file);
 	}
 
 	public void Dispose () {

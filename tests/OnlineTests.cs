@@ -1,7 +1,6 @@
 // Online through the network stand-in and the Google Play stand-in: high-score sync, the
 // service's ranking, the achievements and league screens, ads and rating.
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,10 +10,8 @@ public class OnlineTests : IDisposable {
 
 	/// <summary>A players file: the local player's fields, and others with these scores.</summary>
 	static void players (string local, params int[] others) {
-		string file = Path.GetTempFileName ();
-		File.WriteAllLines (file, new[] { "id=local;name=Me;icon=http://photos.local/me.png;" + local }
+		Game.players (new[] { "id=local;name=Me;icon=http://photos.local/me.png;" + local }
 			.Concat (others.Select ((s, i) => "id=p" + i + ";name=Player " + i + ";score=" + s)));
-		Environment.SetEnvironmentVariable ("GAME_PLAYERS", file);
 	}
 
 	static int[] nineteen = Enumerable.Range (1, 19).Select (i => 100 * (20 - i) + 50).ToArray ();

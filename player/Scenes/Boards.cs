@@ -9,9 +9,7 @@ static partial class Scenes {
 	static readonly string[] leagueNames = { "Stone", "Wood", "Bronze", "Silver", "Gold", "Totem" };
 
 	static void achievements () {
-		LanguageManager language = Build.language ();
-		Build.camera ();
-		Build.audio (AudioManager.MENU_SOUNDTRACK);
+		LanguageManager language = Build.screen (AudioManager.MENU_SOUNDTRACK);
 		Build.add<GPGSWrapper> ("GPGSWrapper");
 		Build.add<GameManager> ("GameManager");
 		AchievementsController list = Build.add<AchievementsController> ("Achievements");
@@ -36,9 +34,7 @@ static partial class Scenes {
 	}
 
 	static void androidLeaderBoard () {
-		LanguageManager language = Build.language ();
-		Build.camera ();
-		Build.audio (AudioManager.MENU_SOUNDTRACK);
+		LanguageManager language = Build.screen (AudioManager.MENU_SOUNDTRACK);
 		Build.add<GPGSWrapper> ("GPGSWrapper");
 		AndroidLeaderboardManager board = Build.add<AndroidLeaderboardManager> ("LeaderBoard");
 		board.leagueButtons = leagueButtons ();
@@ -67,9 +63,7 @@ static partial class Scenes {
 	}
 
 	static void leaderBoard () {
-		LanguageManager language = Build.language ();
-		Build.camera ();
-		Build.audio (AudioManager.MENU_SOUNDTRACK);
+		LanguageManager language = Build.screen (AudioManager.MENU_SOUNDTRACK);
 		GameObject go = Build.obj ("LeaderBoard");
 		LeaderBoardManager board = go.AddComponent<LeaderBoardManager> ();
 		board.pageSize = 20;
@@ -95,9 +89,7 @@ static partial class Scenes {
 	}
 
 	static void highScores () {
-		LanguageManager language = Build.language ();
-		Build.camera ();
-		Build.audio (AudioManager.MENU_SOUNDTRACK);
+		LanguageManager language = Build.screen (AudioManager.MENU_SOUNDTRACK);
 		LeaderBoardController board = Build.add<LeaderBoardController> ("LeaderBoard");
 		board.leaderBoardContainer = Build.obj ("Rows").transform;
 		board.pageSize = 5;

@@ -7,9 +7,7 @@ using UnityEngine.UI;
 static partial class Scenes {
 
 	static void mainScene () {
-		LanguageManager language = Build.language ();
-		Build.camera ();
-		Build.audio (AudioManager.GAMEPLAY_SOUNDTRACK);
+		LanguageManager language = Build.screen (AudioManager.GAMEPLAY_SOUNDTRACK);
 		Build.popupReset ();
 		StatsManager stats = Build.add<StatsManager> ("Stats");
 		AchievementsManager achievements = Build.add<AchievementsManager> ("AchievementsManager");

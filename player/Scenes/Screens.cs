@@ -14,9 +14,7 @@ static partial class Scenes {
 	}
 
 	static void startScreen () {
-		LanguageManager language = Build.language ();
-		Build.camera ();
-		Build.audio (AudioManager.MENU_SOUNDTRACK);
+		LanguageManager language = Build.screen (AudioManager.MENU_SOUNDTRACK);
 		Build.popupReset ();
 		Build.add<GPGSWrapper> ("GPGSWrapper");
 		Build.add<GameManager> ("GameManager");
@@ -126,9 +124,7 @@ static partial class Scenes {
 	}
 
 	static void optionsScene () {
-		LanguageManager language = Build.language ();
-		Build.camera ();
-		Build.audio (AudioManager.MENU_SOUNDTRACK);
+		LanguageManager language = Build.screen (AudioManager.MENU_SOUNDTRACK);
 		Build.popupReset ();
 		Build.add<GameManager> ("GameManager");
 		options (null, true);

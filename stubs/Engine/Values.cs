@@ -164,8 +164,7 @@ namespace UnityEngine {
 		Began,
 		Moved,
 		Stationary,
-		Ended,
-		Canceled
+		Ended
 	}
 
 	public struct Touch {

@@ -6,8 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine.Purchasing {
 	public enum ProductType {
 		Consumable,
-		NonConsumable,
-		Subscription
+		NonConsumable
 	}
 
 	public enum PurchaseProcessingResult {
@@ -16,20 +15,11 @@ namespace UnityEngine.Purchasing {
 	}
 
 	public enum PurchaseFailureReason {
-		PurchasingUnavailable,
-		ExistingPurchasePending,
-		ProductUnavailable,
-		SignatureInvalid,
-		UserCancelled,
-		PaymentDeclined,
-		DuplicateTransaction,
-		Unknown
+		PaymentDeclined
 	}
 
 	public enum InitializationFailureReason {
-		PurchasingUnavailable,
-		NoProductsAvailable,
-		AppNotKnown
+		PurchasingUnavailable
 	}
 
 	public class ProductDefinition {
