@@ -86,11 +86,10 @@ static class Commands {
 	/// </summary>
 	static GameObject findTarget (string name) {
 		string[] parts = name.Split ('#');
-		var named = Runtime.allObjects ().Where (o => o.name == parts [0]).ToList ();
 		if (parts.Length > 1) {
-			return named.Where (o => o.activeInHierarchy).ElementAtOrDefault (int.Parse (parts [1]) - 1);
+			return Runtime.allObjects ().Where (o => o.name == parts [0] && o.activeInHierarchy).ElementAtOrDefault (int.Parse (parts [1]) - 1);
 		}
-		return Runtime.find (name) ?? named.FirstOrDefault ();
+		return Runtime.find (name, true);
 	}
 
 	/// <summary>Prints each active object that shows a text or a sprite, with its name.</summary>

@@ -21,7 +21,7 @@ public class LeaderBoardTests : IDisposable {
 	static LeaderBoardManager board { get { return Game.find<LeaderBoardManager> ("LeaderBoard"); } }
 
 	static string[] rows (string field = "Position") {
-		return board.leaderBoardContainer.Cast<Transform> ().Where (t => !t.gameObject.destroyed)
+		return board.leaderBoardContainer.children.Where (t => !t.gameObject.destroyed)
 			.Select (t => t.gameObject.GetComponent<LeaderBoardItem> ()).Select (i => field == "Position" ? i.positionText.text : i.nameText.text).ToArray ();
 	}
 
@@ -36,13 +36,13 @@ public class LeaderBoardTests : IDisposable {
 		Assert.Equal (2, board.displayedLeague);
 		Assert.Equal (new[] { false, false, true, true, true, true }, board.leagueButtons.Select (b => b.interactable));
 		Assert.Equal (range (51, 70), rows ());
-		LeaderBoardItem me = board.leaderBoardContainer.Cast<Transform> ().Select (t => t.GetComponent<LeaderBoardItem> ()).Single (i => i.me);
+		LeaderBoardItem me = board.leaderBoardContainer.children.Select (t => t.GetComponent<LeaderBoardItem> ()).Single (i => i.me);
 		Assert.Equal ("Me", me.nameText.text);
 		Assert.True (me.highlight.gameObject.activeSelf);
 		Assert.Equal ("50", board.prevPlayer.GetComponent<LeaderBoardItem> ().positionText.text);
 		Assert.Equal ("76", board.nextPlayer.GetComponent<LeaderBoardItem> ().positionText.text);
-		Assert.NotNull (board.leaderBoardContainer.Cast<Transform> ().Select (t => t.GetComponent<LeaderBoardItem> ()).Single (i => i.position == 51).photo.sprite);
-		Assert.Null (board.leaderBoardContainer.Cast<Transform> ().Select (t => t.GetComponent<LeaderBoardItem> ()).Single (i => i.position == 52).photo.sprite);
+		Assert.NotNull (board.leaderBoardContainer.children.Select (t => t.GetComponent<LeaderBoardItem> ()).Single (i => i.position == 51).photo.sprite);
+		Assert.Null (board.leaderBoardContainer.children.Select (t => t.GetComponent<LeaderBoardItem> ()).Single (i => i.position == 52).photo.sprite);
 		g.run ("mouse 0 0", "send Rows onDragStart", "mouse 0 3000", "send Rows onDrag", "wait 0.1");
 		Assert.Equal (range (51, 75), rows ());
 		g.run ("send Rows onDragStart", "mouse 0 -3000", "send Rows onDrag", "wait 0.1");
@@ -104,7 +104,7 @@ public class LeaderBoardTests : IDisposable {
 		players (12, 4);
 		Game g = new Game ("Scenes/HighScores", true, (GameController.HIGHSCORE_PARAM_KEY, 100)).run ("wait 0.2");
 		Transform list = Game.find<Transform> ("Rows");
-		var items = list.Cast<Transform> ().Select (t => t.GetComponent<LeaderBoardItem> ()).ToList ();
+		var items = list.children.Select (t => t.GetComponent<LeaderBoardItem> ()).ToList ();
 		Assert.Equal (range (1, 10), items.Select (i => i.positionText.text));
 		Assert.Equal ("Me", items [3].nameText.text);
 		Assert.True (items [3].me);
@@ -115,7 +115,7 @@ public class LeaderBoardTests : IDisposable {
 		Assert.Equal (5000, Players.me.score);
 		Assert.Equal (5000, PlayerPrefs.GetInt (LeaderBoardController.LAST_REPORTED_HIGHSCORE_PARAM_KEY));
 		g.run ("send LeaderBoard showMore", "send LeaderBoard showMore");
-		items = Game.find<Transform> ("Rows").Cast<Transform> ().Select (t => t.GetComponent<LeaderBoardItem> ()).Skip (10).ToList ();
+		items = Game.find<Transform> ("Rows").children.Select (t => t.GetComponent<LeaderBoardItem> ()).Skip (10).ToList ();
 		Assert.Equal (range (1, 10), items.Select (i => i.positionText.text));
 		Assert.All (items, i => Assert.Equal ("Name", i.nameText.text));
 	}

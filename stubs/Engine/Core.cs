@@ -153,10 +153,6 @@ namespace UnityEngine {
 			return transform.GetComponentsInChildren<T> (includeInactive);
 		}
 
-		public T GetComponentInParent<T> () {
-			return transform.GetComponentInParent<T> ();
-		}
-
 		public static GameObject FindGameObjectWithTag (string tag) {
 			return Runtime.allObjects ().FirstOrDefault (o => o.tag == tag && o.activeInHierarchy);
 		}
@@ -252,7 +248,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		internal Transform parentT;
 		internal readonly List<Transform> children = new List<Transform> ();
 		public Vector3 localPosition;
@@ -302,10 +298,6 @@ namespace UnityEngine {
 
 		public void Translate (float x, float y, float z) {
 			Translate (new Vector3 (x, y, z));
-		}
-
-		public IEnumerator GetEnumerator () {
-			return children.ToList ().GetEnumerator ();
 		}
 
 		/// <summary>This object and its children, the inactive ones left out unless asked for.</summary>

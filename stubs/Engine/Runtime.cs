@@ -67,9 +67,11 @@ namespace UnityEngine {
 			return roots.ToList ().SelectMany (r => r.transform.subtree (true));
 		}
 
-		internal static GameObject find (string name) {
+		/// <summary>The active object of that name, one not about to be destroyed first; else, when asked, a hidden one.</summary>
+		internal static GameObject find (string name, bool orHidden = false) {
 			var found = allObjects ().Where (o => o.name == name && o.activeInHierarchy).ToList ();
-			return found.FirstOrDefault (o => !destroys.Any (d => d.Key == o)) ?? found.FirstOrDefault ();
+			return found.FirstOrDefault (o => !destroys.Any (d => d.Key == o)) ?? found.FirstOrDefault ()
+				?? (orHidden ? allObjects ().FirstOrDefault (o => o.name == name) : null);
 		}
 
 		/// <summary>Marks an object made by a builder as an asset: a prefab that is not in the scene.</summary>
@@ -121,16 +123,13 @@ namespace UnityEngine {
 			for (int i = 0; i < ps.Length; i++) {
 				object v = i < args.Length ? args [i] : null;
 				if (v is string && ps [i].ParameterType != typeof (string) && ps [i].ParameterType != typeof (object)) {
-					v = ps [i].ParameterType == typeof (GameObject) ? find ((string)v) ?? allObjects ().FirstOrDefault (o => o.name == (string)v)
+					v = ps [i].ParameterType == typeof (GameObject) ? find ((string)v, true)
 						: Convert.ChangeType (v, ps [i].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				values [i] = v;
 			}
 			try {
-				object result = m.Invoke (target, values);
-				if (result is IEnumerator && name == "Start") {
-					startCoroutine ((MonoBehaviour)target, (IEnumerator)result);
-				}
+				m.Invoke (target, values);
 			} catch (TargetInvocationException e) {
 				errors.Add (e.InnerException.ToString ());
 				Debug.LogError (e.InnerException);
