@@ -47,9 +47,7 @@ static class Commands {
 			Input.mouse = new Vector3 (float.Parse (words [1], CultureInfo.InvariantCulture), float.Parse (words [2], CultureInfo.InvariantCulture), 0);
 			break;
 		case "pause":
-			foreach (MonoBehaviour b in Runtime.allObjects ().Where (o => o.activeInHierarchy).SelectMany (o => o.components.OfType<MonoBehaviour> ()).ToList ()) {
-				Runtime.call (b, "OnApplicationPause", true);
-			}
+			callActive<MonoBehaviour> ("OnApplicationPause", true);
 			Runtime.frame ();
 			break;
 		case "scene":
@@ -63,9 +61,7 @@ static class Commands {
 			} else {
 				MenuBase.click = parts [0].Trim ();
 			}
-			foreach (MenuBase menu in Runtime.allObjects ().Where (o => o.activeInHierarchy).SelectMany (o => o.components.OfType<MenuBase> ()).ToList ()) {
-				Runtime.call (menu, "OnGUI");
-			}
+			callActive<MenuBase> ("OnGUI");
 			Runtime.frame ();
 			break;
 		case "show":
@@ -78,6 +74,13 @@ static class Commands {
 			break;
 		}
 		return true;
+	}
+
+	/// <summary>Calls a method on every behaviour of type T on an active object.</summary>
+	static void callActive<T> (string method, params object[] args) where T : MonoBehaviour {
+		foreach (T b in Runtime.allObjects ().Where (o => o.activeInHierarchy).SelectMany (o => o.components.OfType<T> ()).ToList ()) {
+			Runtime.call (b, method, args);
+		}
 	}
 
 	/// <summary>
