@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using Facebook.Unity.Example;
 using UnityEngine;
 using UnityEngine.UI;
@@ -38,8 +39,8 @@ static class Commands {
 				Runtime.screen.WriteLine ("no active object " + words [1]);
 			} else if (target.GetComponent<Button> () != null && !target.GetComponent<Button> ().interactable) {
 				Runtime.screen.WriteLine (words [1] + " can't be tapped");
-			} else if (!Runtime.send (target, words [2], words.Length > 3 ? string.Join (" ", words.Skip (3)) : null)) {
-				Runtime.screen.WriteLine (words [1] + " has no " + words [2]);
+			} else if (returnsValue (target, words [2]) || !Runtime.send (target, words [2], words.Length > 3 ? string.Join (" ", words.Skip (3)) : null)) {
+				Runtime.screen.WriteLine (words [1] + " has no " + words [2] + " that returns nothing, as a tap's handler does");
 			}
 			Runtime.frame ();
 			break;
@@ -81,6 +82,12 @@ static class Commands {
 		foreach (T b in Runtime.allObjects ().Where (o => o.activeInHierarchy).SelectMany (o => o.components.OfType<T> ()).ToList ()) {
 			Runtime.call (b, method, args);
 		}
+	}
+
+	/// <summary>True when a behaviour of the object has a method of that name that returns a value: no button or touch is wired to one.</summary>
+	static bool returnsValue (GameObject target, string method) {
+		return target.components.OfType<MonoBehaviour> ().Any (b => b.GetType ().GetMethods (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+			.Any (m => m.Name == method && m.ReturnType != typeof (void)));
 	}
 
 	/// <summary>

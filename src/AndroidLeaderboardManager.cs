@@ -145,6 +145,8 @@ public class AndroidLeaderboardManager : MonoBehaviour
 	            leagueButtons[i].interactable = false;
 	            leagueButtons[i].image.sprite = leagueButtonsSpriteList[getLeagueButtonIndex(i, LEAGUE_STATE_INACTIVE)];
 	        }
+	        // The first display has no other league to reset, so the own league stands for it.
+	        prevLeague = getMyLeague();
 	        displayLeague(getMyLeague());
     	}
         displayPlayerInfo();
@@ -162,9 +164,9 @@ public class AndroidLeaderboardManager : MonoBehaviour
         leagueButtons[prevLeague].image.sprite = leagueButtonsSpriteList[getLeagueButtonIndex(prevLeague, LEAGUE_STATE_ACTIVE)];
         leagueButtons[league].image.sprite = leagueButtonsSpriteList[getLeagueButtonIndex(league, LEAGUE_STATE_CURRENT)];
 		prevLeague = league;
-        // Position within the league; in the 20-player example position 7 gives 7 % 3 = 1, the
-        // second place in league 2.
-        leagueRank = (int)(getMyPosition() % getLeagueSize());
+        // Position within the league, counted from its start; in the 20-player example position 7
+        // gives 7 - 6 = 1, the second place in league 2.
+        leagueRank = (int)(getMyPosition() - currentLeague.startPos);
     }
 
     private uint getPlayersCount()
@@ -265,7 +267,7 @@ public class AndroidLeaderboardManager : MonoBehaviour
         nameText.text = leaderBoardProvider.playerData["name"];
         // Ranks are shown one-based as "N из total".
         rankText.text = getMyPosition() >= 0 ? string.Empty + (getMyPosition() + 1) + " из " + getPlayersCount() : string.Empty;
-        leagueRankText.text = getMyPosition() >= 0 ? string.Empty + (leagueRank + 1) + " из " + getLeagueSize() : string.Empty;
+        leagueRankText.text = getMyPosition() >= 0 ? string.Empty + (leagueRank + 1) + " из " + currentLeague.count : string.Empty;
         scoreText.text = getMyPosition() >= 0 ? string.Empty + leaderBoardProvider.getMyScore() : "Вы еще не отправили рекорд";
         bool hasIcon = bool.Parse(leaderBoardProvider.playerData["hasIcon"]);
         Debug.Log(hasIcon);

@@ -746,6 +746,10 @@ public class GameController : MonoBehaviour
 
 	private void endLevel ()
 	{
+		// Every tap after the last move starts a check, so only the first one to finish ends the round.
+		if (levelEnded) {
+			return;
+		}
 		levelEnded = true;
 		statsManager.onRoundCompleted ();
 		bool achievements = processAchievements ();
@@ -755,8 +759,8 @@ public class GameController : MonoBehaviour
 			roundResultsAchievements.display ();
 		} else {
 			roundResults.setScoreText ("" + (int)score);
-			// prevHighScore is read at start and not updated here, so this compares with the best
-			// from before this round.
+			// prevHighScore is read at start and on restart, not here, so this compares with the
+			// best from before this round.
 			bool hs = (int)score > prevHighScore;
 			roundResults.display (hs);
 		}
@@ -819,6 +823,7 @@ public class GameController : MonoBehaviour
 		resetGroup ();
 		onAction ();
 		highScoreAchieved = false;
+		prevHighScore = PlayerPrefs.GetInt (HIGHSCORE_PARAM_KEY, 0);
 		new GameStateManager (this).resetState ();
 	}
 

@@ -109,6 +109,8 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
             leagueButtons[i].interactable = false;
             leagueButtons[i].image.sprite = leagueButtonsSpriteList[getLeagueButtonIndex(i, LEAGUE_STATE_INACTIVE)];
         }
+        // The first display has no other league to reset, so the own league stands for it.
+        prevLeague = getMyLeague();
         displayLeague(getMyLeague());
     }
 
@@ -140,9 +142,9 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
         prevLeague = league;
         if (league == getMyLeague()) {
             Debug.Log("MY LEAGUE");
-            // The remainder of the rank within the league size gives the offset inside the league;
-            // for the widened last league this wraps for ranks past six times the league size.
-            int pos = (int) (getMyPosition() % getLeagueSize());
+            // The offset inside the league is counted from its start, so it holds in the widened
+            // last league too.
+            int pos = (int) (getMyPosition() - currentLeague.startPos);
             int page = pos / pageSize;
             Debug.Log("MY PAGE: " + page);
             pagesOnScreen.x = page;

@@ -112,6 +112,8 @@ public class SharingManager : MonoBehaviour {
 
 	public delegate void AfterScreenshootTook();
 	public void onSharingCompleted(){
-
+		if (shareMenu != null) {
+			shareMenu.SetActive (true);
+		}
 	}
 }

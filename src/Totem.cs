@@ -254,12 +254,18 @@ public class Totem : UnityEngine.MonoBehaviour {
 					field.resetAnimatedGroup();
 				}
 
+				// The piece leaves its old cell, so no cell holds it twice.
+				if (posY < field.TOTEM_Y_COUNT && field.totems[posX, posY] == this) {
+					field.totems[posX, posY] = null;
+				}
 				posY = i;
 				field.totems[posX, posY] = this;
 
 				if (initialPosition != null) {
-					// The spawn slot is cleared once the totem has settled into the main grid.
+					// The spawn slot is cleared once, when the totem first enters the main grid; a later
+					// piece may hold that slot by the time this one moves down again.
 					field.newTotems[initialPosition.x, initialPosition.y] = null;
+					initialPosition = null;
 				}
 
 				name = "Totem" + posX + "_" + posY;

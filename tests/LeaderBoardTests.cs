@@ -63,12 +63,17 @@ public class LeaderBoardTests : IDisposable {
 		Assert.Equal (new uint[] { 3, 3, 3, 3, 3, 5 }, board.leagues.Select (l => l.count));
 		Assert.Equal (5, board.displayedLeague);
 		Assert.Equal (range (16, 20), rows ());
+		Assert.Equal ("LeagueButtons_" + board.getLeagueButtonIndex (0, LeaderBoardManager.LEAGUE_STATE_INACTIVE), board.leagueButtons [0].image.sprite.name);
 		Assert.False (board.nextPlayer.gameObject.activeSelf);
 		board.changePage (LeaderBoardManager.SCROLL_DIR_UP);
 		g.run ("wait 0.1");
 		board.changePage (LeaderBoardManager.SCROLL_DIR_DOWN);
 		g.run ("wait 0.1");
 		Assert.Equal (range (16, 20), rows ());
+		players (130, 129);
+		g = new Game ("Scenes/LeaderBoard", true).run ("wait 0.5");
+		Assert.Equal (range (106, 130), rows ());
+		Assert.Contains ("RowHighlight: [", g.run ("show").output ());
 		Game.noErrors ();
 	}
 

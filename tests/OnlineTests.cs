@@ -103,6 +103,8 @@ public class OnlineTests : IDisposable {
 		Assert.Equal (new uint[] { 3, 3, 3, 3, 3, 5 }, board.leagues.Select (l => l.count));
 		Assert.Equal (5, board.displayedLeague);
 		Assert.Equal ("20 из 20", text ("Rank"));
+		Assert.Equal ("5 из 5", text ("LeagueRank"));
+		Assert.Equal ("LeagueButtons_" + board.getLeagueButtonIndex (0, AndroidLeaderboardManager.LEAGUE_STATE_INACTIVE), board.leagueButtons [0].image.sprite.name);
 		Game.noErrors ();
 		players ("score=10", 300, 200, 100);
 		new Game ("Scenes/StartScreen", true).run ("wait 0.2", "send GameManager loadLeaderBoard", "wait 0.5");

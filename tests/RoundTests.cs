@@ -143,4 +143,52 @@ public class RoundTests {
 		Assert.True (animated);
 		Game.noErrors ();
 	}
+
+	static bool shown (string name) {
+		return Game.find<Transform> (name).gameObject.activeInHierarchy;
+	}
+
+	static Game oneMoveRound (params (string, object)[] prefs) {
+		return newRound (prefs.Concat (new (string, object)[] { (GameController.START_MOVES_COUNT_PARAM_KEY, 1),
+			(GameController.START_MOVES_COUNT_PARAM_KEY + ".initialized", 1) }).ToArray ());
+	}
+
+	[Fact]
+	public void aRestartedRoundIsMeasuredAgainstTheBestStoredBeforeIt () {
+		Game g = oneMoveRound ();
+		paint (cells (0, 0, 5, 1));
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 5");
+		Assert.Equal (25, PlayerPrefs.GetInt (GameController.HIGHSCORE_PARAM_KEY));
+		g.run ("send " + (game.shareAchievement ? "AchievementsPopup" : "ResultsPopup") + " onRestartClick", "wait 3");
+		paint (cells (0, 0, 2, 1));
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown");
+		Assert.False (shown ("HighScore"));
+		g.run ("wait 5");
+		Assert.True (shown ("ResultsPopup") && !shown ("ResultsPopupWithSharing"));
+	}
+
+	[Fact]
+	public void tapsAfterTheLastMoveEndTheRoundOnce () {
+		Game g = oneMoveRound (("net.prilenix.totemos.stats." + StatsManager.TOTAL_GAMES, "4"));
+		paint (cells (0, 0, 2, 1));
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "send Totem3_3 OnMouseDown", "send Totem4_4 OnMouseDown", "wait 5");
+		Assert.Equal (5, stat (StatsManager.TOTAL_GAMES));
+		Assert.NotEqual (shown ("ResultsPopup"), shown ("AchievementsPopup"));
+	}
+
+	[Fact]
+	public void aRoundSavedWhilePiecesFallComesBackWhole () {
+		Game g = newRound ();
+		// A group at the far side keeps a move on the board while the destroyed column refills.
+		paint (cells (0, 0, 1, 4).Concat (cells (4, 7, 2, 1)).ToArray ());
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 6");
+		paint ((0, 0), (1, 0), (4, 7), (5, 7));
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 1.4", "pause");
+		float score = game.score;
+		g = new Game (g.data, "Scenes/MainScene", true).run ("wait 4");
+		Assert.Equal (48, game.totems.Cast<Totem> ().Count (t => t != null));
+		Assert.Equal (8, game.moves);
+		Assert.Equal (score, game.score);
+		Game.noErrors ();
+	}
 }

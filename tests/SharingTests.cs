@@ -36,7 +36,7 @@ public class SharingTests {
 		Assert.Single (VkApi.savedPhotos);
 		Assert.Equal ("I set a new high score in Totem Puzzle!", VkApi.posts [0] ["message"]);
 		Assert.Equal ("456001,https://play.google.com/store/apps/details?id=net.prilenix.totemos", VkApi.posts [0] ["attachments"]);
-		Assert.False (Game.find<Transform> ("ResultsPopupShareMenu").gameObject.activeSelf);
+		Assert.True (Game.find<Transform> ("ResultsPopupShareMenu").gameObject.activeSelf);
 		g.run ("send SharingManager shareScreenshootToVK ResultsPopupShareMenu", "wait 0.2");
 		Assert.Single (g.logged ().Split ('\n').Where (l => l == "VKManager.authenticate()"));
 		Assert.Equal (2, VkApi.posts.Count);
@@ -56,7 +56,7 @@ public class SharingTests {
 	}
 
 	[Fact]
-	public void offlineEveryVKActionOpensTheNoInternetAlert () {
+	public void offlineEveryVKActionOpensTheNoInternetAlertAndFacebookFails () {
 		Game g = ended (false, false);
 		VKManager vk = Game.find<VKManager> ("VKManager");
 		vk.shareText ("a");
@@ -65,12 +65,16 @@ public class SharingTests {
 		vk.logout ();
 		Assert.Equal (4, g.output ().Split ('\n').Count (l => l.StartsWith ("[alert] No connection")));
 		Assert.Empty (VkApi.posts);
+		g.run ("send SharingManager shareScreenshootToFB ResultsPopupShareMenu", "wait 0.2");
+		Assert.Contains ("[alert] FB error: Sharing error", g.output ());
+		Assert.Empty (Facebook.Unity.FB.posts);
 	}
 
 	[Fact]
 	public void shareToFacebookLogsInAndPostsThePhotoAndTheTestsNeedALogin () {
 		Game g = ended (true, true).run ("send SharingManager shareScreenshootToFB AchievementsPopupShareMenu", "wait 0.2");
 		Assert.Contains ("[alert] FB share action: Completed successfully", g.output ());
+		Assert.True (Game.find<Transform> ("AchievementsPopupShareMenu").gameObject.activeSelf);
 		Assert.Equal ("me/photos", Facebook.Unity.FB.posts [0] ["query"]);
 		Assert.Equal ("I won new achievements in Totem Puzzle!\nhttps://play.google.com/store/apps/details?id=net.prilenix.totemos", Facebook.Unity.FB.posts [0] ["message"]);
 		g.run ("send FBManager onShareTextClick", "send FBManager onSharePhotoClick", "wait 0.1");

@@ -35,6 +35,7 @@ public class StoreTests {
 		Assert.Contains ("store: purchase of net.prilenix.totemos.products.amulet.of.calmness declined", log);
 		Assert.Contains ("OnPurchaseFailed", log);
 		Assert.True (amulet (1).button.interactable);
+		Assert.Contains ("StorePopup has no onPurchase that returns nothing", g.run ("send StorePopup onPurchase " + fury).output ());
 		Assert.False (PlayerPrefs.HasKey (GameController.START_MOVES_COUNT_PARAM_KEY));
 		g = openStore (false).run ("send Amulet(Clone)#2 onPurchaseClick");
 		Assert.True (Runtime.allObjects ().First (o => o.name == "NoInternetPopup").activeSelf);

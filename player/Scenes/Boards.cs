@@ -52,7 +52,7 @@ static partial class Scenes {
 	/// <summary>A leaderboard row: highlight, photo, position, name, score and its two delimiters.</summary>
 	static LeaderBoardItem leaderBoardItem (string name, Transform parent) {
 		LeaderBoardItem item = Build.add<LeaderBoardItem> (name, parent);
-		item.highlight = Build.image (name + "Highlight", item.transform, null, false);
+		item.highlight = Build.image (name + "Highlight", item.transform, Build.sprite ("Highlight", 0), false);
 		item.photo = Build.image (name + "Photo", item.transform);
 		item.positionText = Build.text (name + "Position", item.transform);
 		item.nameText = Build.text (name + "Name", item.transform);

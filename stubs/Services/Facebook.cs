@@ -1,6 +1,7 @@
-// Stand-in for the Facebook Unity SDK: init and login succeed with a token, Graph API posts are
-// kept and answered with an id, Canvas payments answer unpaid. MenuBase is the SDK example's menu
-// over GUILayout, clicked and typed into by the player's gui command.
+// Stand-in for the Facebook Unity SDK: init and login succeed with a token, Graph API posts go
+// over the network stand-in and are kept and answered with an id, Canvas payments answer unpaid.
+// MenuBase is the SDK example's menu over GUILayout, clicked and typed into by the player's gui
+// command.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -71,11 +72,18 @@ namespace Facebook.Unity {
 			token = null;
 		}
 
-		/// <summary>A POST with the current token is kept and answered with its id; any other is refused.</summary>
+		/// <summary>
+		/// Goes over the network, so offline it fails as the network does; a POST with the current
+		/// token is kept and answered with its id; any other is refused.
+		/// </summary>
 		public static void API (string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData) {
 			var fields = formData.fields.ToDictionary (f => f.name, f => f.data != null ? "(" + f.data.Length + " bytes)" : f.value);
 			var result = new Result ();
-			if (method != HttpMethod.POST || token == null || !fields.ContainsKey ("access_token") || fields ["access_token"] != token) {
+			string networkError = new WWW ("https://graph.facebook.com/" + query, formData).error;
+			if (networkError != null) {
+				result.Error = networkError;
+				result.RawResult = "{\"error\":{\"message\":\"" + networkError + "\"}}";
+			} else if (method != HttpMethod.POST || token == null || !fields.ContainsKey ("access_token") || fields ["access_token"] != token) {
 				result.Error = "Unauthorized";
 				result.RawResult = "{\"error\":{\"message\":\"Unauthorized\"}}";
 			} else {
