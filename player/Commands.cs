@@ -2,7 +2,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using Facebook.Unity.Example;
 using UnityEngine;
 using UnityEngine.UI;
@@ -86,8 +85,7 @@ static class Commands {
 
 	/// <summary>True when a behaviour of the object has a method of that name that returns a value: no button or touch is wired to one.</summary>
 	static bool returnsValue (GameObject target, string method) {
-		return target.components.OfType<MonoBehaviour> ().Any (b => b.GetType ().GetMethods (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-			.Any (m => m.Name == method && m.ReturnType != typeof (void)));
+		return target.components.OfType<MonoBehaviour> ().Any (b => Runtime.methodsOf (b.GetType (), method).Any (m => m.ReturnType != typeof (void)));
 	}
 
 	/// <summary>

@@ -86,6 +86,11 @@ class Game {
 		Environment.SetEnvironmentVariable ("GAME_PLAYERS", file);
 	}
 
+	/// <summary>Whether an object of that name is active.</summary>
+	internal static bool shown (string name) {
+		return Runtime.allObjects ().Any (o => o.name == name && o.activeInHierarchy);
+	}
+
 	internal static T find<T> (string name) where T : Component {
 		return Runtime.allObjects ().First (o => o.name == name).GetComponent<T> ();
 	}

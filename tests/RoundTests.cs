@@ -144,10 +144,6 @@ public class RoundTests {
 		Game.noErrors ();
 	}
 
-	static bool shown (string name) {
-		return Game.find<Transform> (name).gameObject.activeInHierarchy;
-	}
-
 	static Game oneMoveRound (params (string, object)[] prefs) {
 		return newRound (prefs.Concat (new (string, object)[] { (GameController.START_MOVES_COUNT_PARAM_KEY, 1),
 			(GameController.START_MOVES_COUNT_PARAM_KEY + ".initialized", 1) }).ToArray ());
@@ -162,9 +158,9 @@ public class RoundTests {
 		g.run ("send " + (game.shareAchievement ? "AchievementsPopup" : "ResultsPopup") + " onRestartClick", "wait 3");
 		paint (cells (0, 0, 2, 1));
 		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown");
-		Assert.False (shown ("HighScore"));
+		Assert.False (Game.shown ("HighScore"));
 		g.run ("wait 5");
-		Assert.True (shown ("ResultsPopup") && !shown ("ResultsPopupWithSharing"));
+		Assert.True (Game.shown ("ResultsPopup") && !Game.shown ("ResultsPopupWithSharing"));
 	}
 
 	[Fact]
@@ -173,7 +169,7 @@ public class RoundTests {
 		paint (cells (0, 0, 2, 1));
 		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "send Totem3_3 OnMouseDown", "send Totem4_4 OnMouseDown", "wait 5");
 		Assert.Equal (5, stat (StatsManager.TOTAL_GAMES));
-		Assert.NotEqual (shown ("ResultsPopup"), shown ("AchievementsPopup"));
+		Assert.NotEqual (Game.shown ("ResultsPopup"), Game.shown ("AchievementsPopup"));
 	}
 
 	[Fact]

@@ -8,10 +8,6 @@ using Xunit;
 public class ScreenTests {
 	const string done = TutorialController.TUTORIAL_COMPLETED_PARAM_KEY + "Main";
 
-	static bool shown (string name) {
-		return Runtime.allObjects ().Any (o => o.name == name && o.activeInHierarchy);
-	}
-
 	[Fact]
 	public void theLogoFadesInHoldsAndFadesOutIntoTheStartScreenOrIsSkipped () {
 		Game g = new Game ("Scenes/Logo", false).run ("wait 0.5");
@@ -32,7 +28,7 @@ public class ScreenTests {
 		StartScreenController start = Game.find<StartScreenController> ("StartScreen");
 		start.onPlayClick ();
 		start.onPlayClick ();
-		Assert.True (shown ("Loading"));
+		Assert.True (Game.shown ("Loading"));
 		g.run ("wait 0.1");
 		Assert.Equal ("Scenes/MainScene", Runtime.sceneName);
 		string log = g.logged ();
@@ -48,7 +44,7 @@ public class ScreenTests {
 			AudioManager audio = AudioManager.getAudioManager ();
 			g.run ("send OptionsPopup onToggleSoundClick", "send OptionsPopup onToggleMusicClick");
 			Assert.False (audio.isSoundOn () || audio.isMusicOn ());
-			Assert.True (shown ("SoundOff") && shown ("MusicOff"));
+			Assert.True (Game.shown ("SoundOff") && Game.shown ("MusicOff"));
 			Assert.Contains ("Soundtrack stops", g.logged ());
 			g.run ("send OptionsPopup onCloseClick", "wait 3");
 			Assert.True (audio.isSoundOn () && audio.isMusicOn ());
@@ -63,7 +59,7 @@ public class ScreenTests {
 			}
 			Assert.Equal ("1", Game.find<Text> ("StartMoves").text);
 			g.run ("send OptionsPopup onStartMovesChange 1", "send OptionsPopup onStartMovesChange 1", "send OptionsPopup onOKClick", "wait 3");
-			Assert.False (shown ("OptionsPopup"));
+			Assert.False (Game.shown ("OptionsPopup"));
 			Assert.Equal (0, PlayerPrefs.GetInt (AudioManager.SOUND_ON_OPTION_KEY));
 			Assert.Equal (1, PlayerPrefs.GetInt (AudioManager.MUSIC_ON_OPTION_KEY));
 			Assert.Equal (3, PlayerPrefs.GetInt (GameController.START_MOVES_COUNT_PARAM_KEY));
@@ -77,41 +73,41 @@ public class ScreenTests {
 	[Fact]
 	public void anOpenPopupBlocksTheNextUntilItSlidAwayAndTheStoreTutorialShowsOnce () {
 		Game g = new Game ("Scenes/StartScreen", false).run ("wait 0.1", "send StartScreen onOptionsClick", "send StartScreen onStoreClick");
-		Assert.True (shown ("OptionsPopup"));
-		Assert.False (shown ("StorePopup"));
+		Assert.True (Game.shown ("OptionsPopup"));
+		Assert.False (Game.shown ("StorePopup"));
 		g.run ("send OptionsPopup onOKClick", "wait 3", "send StartScreen onStoreClick");
-		Assert.True (shown ("StorePopup") && shown ("StoreTutorial"));
+		Assert.True (Game.shown ("StorePopup") && Game.shown ("StoreTutorial"));
 		Assert.Contains ("MenuSlide plays", g.logged ());
 		g.run ("send StoreTutorial onClick", "send StoreTutorial onClick", "send StorePopup hide", "wait 3", "send StartScreen onStoreClick");
-		Assert.True (shown ("StorePopup"));
-		Assert.False (shown ("StoreTutorial"));
+		Assert.True (Game.shown ("StorePopup"));
+		Assert.False (Game.shown ("StoreTutorial"));
 	}
 
 	[Fact]
 	public void theMainTutorialStepsThroughItsFramesBlocksTapsAndShowsOnlyUntilCompleted () {
 		Game g = new Game ("Scenes/MainScene", false).run ("wait 3");
-		Assert.True (shown ("MainTutorialFrame0"));
+		Assert.True (Game.shown ("MainTutorialFrame0"));
 		g.run ("send Totem0_0 OnMouseDown");
 		Assert.Equal ("0", Game.find<Text> ("GroupSize").text);
 		g.run ("send MainTutorial onClick");
-		Assert.True (shown ("MainTutorialFrame1") && !shown ("MainTutorialFrame0"));
+		Assert.True (Game.shown ("MainTutorialFrame1") && !Game.shown ("MainTutorialFrame0"));
 		Assert.Equal ("Tap the selected group again to destroy it. Bigger groups score more.", Game.find<Text> ("MainTutorialText").text);
 		g.run ("send MainTutorial onClick", "send MainTutorial onClick");
-		Assert.False (shown ("MainTutorial") || PopupController.popupActive);
+		Assert.False (Game.shown ("MainTutorial") || PopupController.popupActive);
 		new Game (g.data, "Scenes/MainScene", false).run ("wait 1");
-		Assert.False (shown ("MainTutorial"));
+		Assert.False (Game.shown ("MainTutorial"));
 	}
 
 	[Fact]
 	public void pauseSavesTheRoundAndItsButtonsResumeRestartOrGoHome () {
 		Game g = new Game ("Scenes/MainScene", false, (done, 1)).run ("wait 3", "send GameController onPauseClick");
-		Assert.True (shown ("PausePopup"));
+		Assert.True (Game.shown ("PausePopup"));
 		Assert.Equal ("null", PlayerPrefs.GetString ("net.prilenix.totemos.state"));
 		g.run ("send GameController onBackClick", "wait 3", "pause");
-		Assert.True (shown ("PausePopup"));
+		Assert.True (Game.shown ("PausePopup"));
 		Assert.StartsWith ("mainTotems[", PlayerPrefs.GetString ("net.prilenix.totemos.state"));
 		g.run ("send GameController onBackClick", "wait 3");
-		Assert.False (shown ("PausePopup"));
+		Assert.False (Game.shown ("PausePopup"));
 		Assert.Equal ("null", PlayerPrefs.GetString ("net.prilenix.totemos.state"));
 		GameController game = Game.find<GameController> ("GameController");
 		game.score = 50;
@@ -129,12 +125,12 @@ public class ScreenTests {
 		Game g = new Game ("Scenes/MainScene", false, (done, 1), (GameController.START_MOVES_COUNT_PARAM_KEY, 0),
 			(GameController.START_MOVES_COUNT_PARAM_KEY + ".initialized", 1)).run ("wait 3", "send Totem0_0 OnMouseDown", "wait 2");
 		GameController game = Game.find<GameController> ("GameController");
-		Assert.True (shown ("ResultsPopup") && game.levelEnded);
+		Assert.True (Game.shown ("ResultsPopup") && game.levelEnded);
 		g.run ("send ResultsPopup onRestartClick", "wait 3");
-		Assert.False (game.levelEnded || shown ("ResultsPopup"));
+		Assert.False (game.levelEnded || Game.shown ("ResultsPopup"));
 		game.moves = 0;
 		g.run ("send Totem0_0 OnMouseDown", "wait 2", "send ResultsPopup onHomeClick", "wait 1.5");
-		Assert.False (shown ("Floor"));
+		Assert.False (Game.shown ("Floor"));
 		Assert.True (game.wall.childCount < 48);
 		g.run ("wait 0.6");
 		Assert.Equal ("Scenes/StartScreen", Runtime.sceneName);
@@ -170,12 +166,12 @@ public class ScreenTests {
 		Assert.Contains ("MovesDisplay can't be tapped", g.run ("send MovesDisplay onMovesButtonClick").output ());
 		game.moves = 1;
 		offer.onOneMoveLeft ();
-		Assert.True (shown ("Glow") && shown ("Plus"));
+		Assert.True (Game.shown ("Glow") && Game.shown ("Plus"));
 		g.run ("send MovesDisplay onMovesButtonClick");
 		Assert.Equal (2, game.moves);
-		Assert.False (shown ("Glow"));
+		Assert.False (Game.shown ("Glow"));
 		offer.onOneMoveLeft ();
-		Assert.False (shown ("Glow"));
+		Assert.False (Game.shown ("Glow"));
 		g = new Game ("Scenes/MainScene", false, (done, 1)).run ("wait 3");
 		Game.find<MovesDisplayController> ("MovesDisplay").onOneMoveLeft ();
 		g.run ("send MovesDisplay onMovesButtonClick");
@@ -186,12 +182,12 @@ public class ScreenTests {
 	[Fact]
 	public void offlineTheLeaderboardAndRateButtonsOpenTheNoInternetPopup () {
 		Game g = new Game ("Scenes/StartScreen", false).run ("wait 0.1", "send StartScreen onLeaderboardClick");
-		Assert.True (shown ("NoInternetPopup"));
+		Assert.True (Game.shown ("NoInternetPopup"));
 		Assert.Equal ("Connect to the internet and try again.", Game.find<Text> ("NoInternetText").text);
 		g.run ("send NoInternetPopup hide", "wait 3");
-		Assert.False (shown ("NoInternetPopup"));
+		Assert.False (Game.shown ("NoInternetPopup"));
 		g.run ("send RateButton onRateAppClick");
-		Assert.True (shown ("NoInternetPopup"));
+		Assert.True (Game.shown ("NoInternetPopup"));
 		Assert.DoesNotContain ("[store]", g.output ());
 	}
 
@@ -201,18 +197,18 @@ public class ScreenTests {
 		Transform credits = Game.find<Transform> ("Credits");
 		Assert.InRange (credits.localPosition.y, 1.9f, 2.1f);
 		g.run ("wait 4.5");
-		Assert.False (shown ("CreditsWindow"));
+		Assert.False (Game.shown ("CreditsWindow"));
 		g.run ("send Credits display", "wait 0.1", "mouse 0 0", "send Credits onBeginDrag", "mouse 0 120", "send Credits onDrag");
 		float dragged = credits.localPosition.y;
 		Assert.InRange (dragged, 2.1f, 2.3f);
 		g.run ("wait 1");
 		Assert.Equal (dragged, credits.localPosition.y);
 		g.run ("send Credits onClick");
-		Assert.True (shown ("CreditsWindow"));
+		Assert.True (Game.shown ("CreditsWindow"));
 		g.run ("send Credits onEndDrag", "wait 0.5");
 		Assert.True (credits.localPosition.y > dragged);
 		g.run ("send Credits onClick");
-		Assert.False (shown ("CreditsWindow"));
+		Assert.False (Game.shown ("CreditsWindow"));
 	}
 
 	[Fact]

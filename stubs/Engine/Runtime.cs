@@ -99,7 +99,7 @@ namespace UnityEngine {
 			});
 		}
 
-		static MethodInfo[] methodsOf (Type type, string name) {
+		internal static MethodInfo[] methodsOf (Type type, string name) {
 			string key = type.FullName + ":" + name;
 			MethodInfo[] found;
 			if (!methods.TryGetValue (key, out found)) {
