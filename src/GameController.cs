@@ -305,8 +305,17 @@ public class GameController : MonoBehaviour
 
 	public void resetNewTotems ()
 	{
+		// Pieces still falling keep a slot, from the first of their column, so a state saved before
+		// they land holds them.
+		Totem[,] falling = newTotems;
 		newTotemIndexes = new int[TOTEM_X_COUNT];
 		newTotems = new Totem[TOTEM_X_COUNT, TOTEM_Y_COUNT];
+		foreach (Totem totem in falling) {
+			if (totem != null) {
+				newTotems [totem.posX, newTotemIndexes [totem.posX]] = totem;
+				totem.initialPosition = new Vector2i (totem.posX, newTotemIndexes [totem.posX]++);
+			}
+		}
 	}
 
 	public Totem[] findSiblings (Totem totem)

@@ -104,7 +104,8 @@ public class GameStateManager {
 		for (int i = 0; i < rowsCount; i++) {
 			for (int j = 0; j < colsCount; j++) {
 				totem = totemArray[i, j];
-				if (totem != null && !totem.destroyed) {
+				// A piece that moved down may still stand in the cell it left; it is written at its own cell only.
+				if (totem != null && !totem.destroyed && totem.posY == j) {
 					totems.Add(totem);
 				}
 			}

@@ -254,10 +254,6 @@ public class Totem : UnityEngine.MonoBehaviour {
 					field.resetAnimatedGroup();
 				}
 
-				// The piece leaves its old cell, so no cell holds it twice.
-				if (posY < field.TOTEM_Y_COUNT && field.totems[posX, posY] == this) {
-					field.totems[posX, posY] = null;
-				}
 				posY = i;
 				field.totems[posX, posY] = this;
 

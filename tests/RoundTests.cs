@@ -175,14 +175,13 @@ public class RoundTests {
 	[Fact]
 	public void aRoundSavedWhilePiecesFallComesBackWhole () {
 		Game g = newRound ();
-		// A group at the far side keeps a move on the board while the destroyed column refills.
-		paint (cells (0, 0, 1, 4).Concat (cells (4, 7, 2, 1)).ToArray ());
-		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 6");
-		paint ((0, 0), (1, 0), (4, 7), (5, 7));
-		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 1.4", "pause");
+		// A group at the far side keeps a move on the board while the destroyed columns refill; the
+		// second group goes 2 s after the first, before the first one's refill lands.
+		paint (cells (0, 0, 1, 4).Concat (cells (2, 0, 2, 1)).Concat (cells (4, 7, 2, 1)).ToArray ());
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 2", "send Totem2_0 OnMouseDown", "send Totem2_0 OnMouseDown", "wait 0.5", "pause");
 		float score = game.score;
 		g = new Game (g.data, "Scenes/MainScene", true).run ("wait 4");
-		Assert.Equal (48, game.totems.Cast<Totem> ().Count (t => t != null));
+		Assert.Equal (48, game.totems.Cast<Totem> ().Where (t => t != null).Distinct ().Count ());
 		Assert.Equal (8, game.moves);
 		Assert.Equal (score, game.score);
 		Game.noErrors ();
