@@ -401,7 +401,7 @@ public class AchievementList {
 			new List<AchievementRule>() {
                 new AchievementRule("achievements.figures.hline", 0L),
                 new AchievementRule("achievements.figures.vline", 0L),
-                new AchievementRule("achievements.Bonus.line_medal2", 0L),
+                new AchievementRule("achievements.figures.line", 50L),
 			},
 			"score.multiplier.line=0.15",
 			"line_medal3Bonus",

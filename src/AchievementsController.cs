@@ -210,7 +210,7 @@ public class AchievementsController : MonoBehaviour
         string dateKey = achievementId + ".date";
 
         PlayerPrefs.SetInt(reportedKey, 1);
-        string dateText = date.ToString("dd.MM.yyyy HH:mm");
+        string dateText = date.ToString("dd.MM.yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture);
         Debug.Log(dateText);
         PlayerPrefs.SetString(dateKey, dateText);
 

@@ -43,7 +43,7 @@ public class AchievementsManager : MonoBehaviour {
 
 	/// <summary>
 	/// A missing stat passes only for an EXISTS rule with invert set; every other rule fails.
-	/// Invert also flips EQUALS, GREATER and LESS results.
+	/// A present stat passes EXISTS; invert flips every result.
 	/// </summary>
 	public bool checkAchievementRule(AchievementRule rule) {
 		Debug.Log ("checkAchievementRule");
@@ -60,7 +60,6 @@ public class AchievementsManager : MonoBehaviour {
 		long currentValue = statsManager.achievementStats [rule.field];
 		long requiredValue = rule.value;
 		bool passed = false;
-		// EXISTS on a stat that is present leaves passed false, so it passes only when inverted.
 		switch (rule.operation) {
 		case AchievementRule.OPERATION_EQUALS:
 			passed = currentValue.Equals (requiredValue);
@@ -70,6 +69,9 @@ public class AchievementsManager : MonoBehaviour {
 			break;
 		case AchievementRule.OPERATION_LESS:
 			passed = currentValue < requiredValue;
+			break;
+		case AchievementRule.OPERATION_EXISTS:
+			passed = true;
 			break;
 		}
 		return rule.invert ? !passed : passed;
@@ -98,7 +100,7 @@ public class AchievementsManager : MonoBehaviour {
         foreach (var achievement in achievements) {
             applyAchievementBonuses (achievement);
             Debug.Log(achievement.achievementId);
-            string dateText = DateTime.Now.ToString("dd.MM.yyyy HH:mm");
+            string dateText = DateTime.Now.ToString("dd.MM.yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture);
             Debug.Log(dateText);
             PlayerPrefs.SetString(achievement.achievementId + ".date", dateText);
         }
@@ -114,7 +116,7 @@ public class AchievementsManager : MonoBehaviour {
             Dictionary<string, string> rewardParams = Utils.parseParameters(achievement.parameters);
             foreach (var key in rewardParams.Keys) {
                 if (!key.StartsWith(CONSUMABLE_BONUS_PREFIX)) {
-                    PlayerPrefs.SetFloat(GLOBAL_PROP_PREFIX + key, float.Parse(rewardParams[key]));
+                    PlayerPrefs.SetFloat(GLOBAL_PROP_PREFIX + key, float.Parse(rewardParams[key], System.Globalization.CultureInfo.InvariantCulture));
                 }
                 else if (key.Equals(BONUS_MOVES)) {
                     // The first bonus seeds the start moves with 10, so a reward of 5 gives 15.

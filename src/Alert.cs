@@ -6,5 +6,6 @@ public class Alert {
         // Works only on Android, where the native AlertDisplay class is present.
         AndroidJavaClass alertDisplay = new AndroidJavaClass("net.prilenix.android.natlib.AlertDisplay");
         alertDisplay.CallStatic("alert", new object[]{title, message});
+        alertDisplay.Dispose();
     }
 }

@@ -213,12 +213,12 @@ public class AndroidLeaderboardManager : MonoBehaviour
 
     /// <summary>
     /// The reward is granted only when the league differs from the one stored; the new league is
-    /// stored before the reward is applied.
+    /// stored before the reward is applied. No league (-1) changes nothing.
     /// </summary>
     public void checkLeagueAchievements(int league)
     {
         int prevLeague = PlayerPrefs.GetInt(PREV_LEAGUE_PARAM_KEY, -1);
-        if (league == prevLeague)
+        if (league == prevLeague || league == -1)
         {
             return;
         }
@@ -236,9 +236,9 @@ public class AndroidLeaderboardManager : MonoBehaviour
             }
         }
 
-        PlayerPrefs.SetFloat("net.prilenix.totemos." + attr, float.Parse(attrsData[attr]));
+        PlayerPrefs.SetFloat("net.prilenix.totemos." + attr, float.Parse(attrsData[attr], System.Globalization.CultureInfo.InvariantCulture));
 
-        string unlockDate = DateTime.Now.ToString("dd.MM.yyyy HH:mm");
+        string unlockDate = DateTime.Now.ToString("dd.MM.yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture);
         // Only the newest league keeps an unlock date; the earlier one is cleared.
         if (prevLeague > -1)
         {
@@ -290,6 +290,7 @@ public class AndroidLeaderboardManager : MonoBehaviour
         yield return www;
         Debug.Log("loaded");
         Texture2D icon = www.texture;
+        www.Dispose();
         if (icon != null)
         {
             // Pivot (1, 1) puts the sprite's pivot at its top-right corner.

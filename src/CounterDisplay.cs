@@ -38,6 +38,7 @@ public class CounterDisplay : MonoBehaviour {
     public void reset() {
         targetValue = 0;
         curValue = 0;
+        nextValue = 0;
         text.setText("0");
     }
 }

@@ -95,9 +95,11 @@ public class FBManager : MonoBehaviour {
 
 		var dict = result.ResultDictionary;
 
-		// Throws if the dictionary has no access_token entry, for example when the login was
-		// cancelled.
-		token = (string)dict ["access_token"];
+		// A cancelled login has no access_token entry and leaves the token held.
+		object accessToken;
+		if (dict.TryGetValue ("access_token", out accessToken)) {
+			token = (string)accessToken;
+		}
 	}
 
 	private void testTextShare(){
@@ -176,7 +178,10 @@ public class FBManager : MonoBehaviour {
 			var dict = result.ResultDictionary;
 			
 			Debug.Log ("GET TOKEN");
-			token = (string)dict ["access_token"];
+			object accessToken;
+			if (dict.TryGetValue ("access_token", out accessToken)) {
+				token = (string)accessToken;
+			}
 			Debug.Log ("TOKEN GOT");
 		} else {
 			Debug.Log("EMPTY RESULT");

@@ -39,16 +39,14 @@ public class GCLeaderBoardProvider : ILeaderBoardProvider
             myUserId = Social.localUser.id;
             leaderboard = Social.CreateLeaderboard();
             leaderboard.id = LEADERBOARD_ID;
-            // The player count is requested only when some scores loaded; otherwise
-            // onLBProviderInit is never reached.
             leaderboard.LoadScores(result =>
                                    {
-                if (leaderboard.scores.Length > 0) {
-                    // Converts the one-based rank to a zero-based position.
-                    myPosition = (uint)(leaderboard.localUserScore.rank - 1);
-                    Debug.Log("MY POSITION: " + myPosition);
-                    GCController.getPlayersCount();
-                }
+                // Converts the one-based rank to a zero-based position; a player with no score has
+                // rank 0 and is placed after the last player once the count is known.
+                IScore myScore = leaderboard.localUserScore;
+                myPosition = myScore != null && myScore.rank > 0 ? (uint)(myScore.rank - 1) : uint.MaxValue;
+                Debug.Log("MY POSITION: " + myPosition);
+                GCController.getPlayersCount();
             });
         }
         else
@@ -173,6 +171,7 @@ public class GCLeaderBoardProvider : ILeaderBoardProvider
     public void onPlayersCountGot(uint playersCount)
     {
         this.playersCount = playersCount;
+        myPosition = Math.Min(myPosition, playersCount);
         lbManager.onLBProviderInit();
     }
 

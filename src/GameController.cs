@@ -103,7 +103,7 @@ public class GameController : MonoBehaviour
 	private void deactivateResultsPopups ()
 	{
 		roundResults.popup.deactivate ();
-		roundResults.popup.deactivate ();
+		roundResultsAchievements.popup.deactivate ();
 	}
 
 	// Use this for initialization
@@ -194,6 +194,7 @@ public class GameController : MonoBehaviour
 	{
 		lock (_matrixLocker) {
 			resetAnimatedGroup ();
+			groups.Clear ();
 			for (int i = 0; i < TOTEM_Y_COUNT; i++) {
 				for (int j = 0; j < TOTEM_X_COUNT; j++) {
 					Totem totem = totems [j, i];

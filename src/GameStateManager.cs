@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -79,8 +80,8 @@ public class GameStateManager {
 			pt.Add ("posX", "" + totem.posX);
 			pt.Add ("posY", "" + totem.posY);
 			pt.Add ("state", "" + state);
-			pt.Add ("px", "" + totem.transform.position.x);
-			pt.Add ("py", "" + totem.transform.position.y);
+			pt.Add ("px", totem.transform.position.x.ToString (CultureInfo.InvariantCulture));
+			pt.Add ("py", totem.transform.position.y.ToString (CultureInfo.InvariantCulture));
 			return Utils.paramsToStr (pt);
 		}
 	}
@@ -178,7 +179,7 @@ public class GameStateManager {
 	}
 
 	private float getFloatField(Dictionary<string, string> fields, string name) {
-		return fields.ContainsKey (name) ? float.Parse (fields [name]) : 0f;
+		return fields.ContainsKey (name) ? float.Parse (fields [name], CultureInfo.InvariantCulture) : 0f;
 	}
 
 	private string statsToStr(Dictionary<string, long> stats) {

@@ -94,7 +94,7 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
         checkLeagueAchievements(myLeague);
         // Integer division leaves a remainder of fewer than six players; it goes to the last
         // league, e.g. 100 players gives six leagues of 16 and the last one grows to 20.
-        int remainCount = (int) (leagues[leagues.Count - 1].startPos + leagues[leagues.Count - 1].count);
+        int remainCount = leagues.Count > 0 ? (int) (leagues[leagues.Count - 1].startPos + leagues[leagues.Count - 1].count) : 0;
         if (remainCount < getPlayersCount()) {
             leagues[leagues.Count - 1].count += getPlayersCount() - (uint) remainCount;
         }
@@ -108,6 +108,10 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
         for (int i = 0; i < getMyLeague(); i++) {
             leagueButtons[i].interactable = false;
             leagueButtons[i].image.sprite = leagueButtonsSpriteList[getLeagueButtonIndex(i, LEAGUE_STATE_INACTIVE)];
+        }
+        // With no players there is no league to display.
+        if (getMyLeague() == -1) {
+            return;
         }
         // The first display has no other league to reset, so the own league stands for it.
         prevLeague = getMyLeague();
@@ -362,11 +366,11 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
 
     /// <summary>
     /// Only a change of league since the last stored one grants anything, so a league is not
-    /// rewarded twice in a row.
+    /// rewarded twice in a row; no league (-1) changes nothing.
     /// </summary>
     public void checkLeagueAchievements(int league) {
         int prevLeague = PlayerPrefs.GetInt(PREV_LEAGUE_PARAM_KEY, -1);
-        if (league == prevLeague) {
+        if (league == prevLeague || league == -1) {
             return;
         }
         PlayerPrefs.SetInt(PREV_LEAGUE_PARAM_KEY, league); 
@@ -381,8 +385,8 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
                 reward = s;
             }
         }
-        PlayerPrefs.SetFloat("net.prilenix.totemos." + reward, float.Parse(parameters[reward]));
-        string nowDate = DateTime.Now.ToString("dd.MM.yyyy HH:mm");
+        PlayerPrefs.SetFloat("net.prilenix.totemos." + reward, float.Parse(parameters[reward], System.Globalization.CultureInfo.InvariantCulture));
+        string nowDate = DateTime.Now.ToString("dd.MM.yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture);
         if (prevLeague > -1) {
             // Only the current league's achievement keeps a date; the previous one is cleared.
             PlayerPrefs.SetString(leagueAchievementIds[prevLeague] + ".date", string.Empty);

@@ -6,12 +6,12 @@ public class NoInternetPopupController : MonoBehaviour {
 
 	/// <summary>
 	/// Prefers the popup found under the tagged holder and falls back to a plain alert when the
-	/// holder or its PopupController is absent.
+	/// holder, the popup under it or its PopupController is absent.
 	/// </summary>
 	public static void display(){
 		GameObject popupHolder = GameObject.FindGameObjectWithTag(POPUP_HOLDER_TAG);
 
-		if (popupHolder != null) {
+		if (popupHolder != null && popupHolder.GetComponentInChildren<NoInternetPopupController> (true) != null) {
 
 			// Passing true includes inactive children, since the popup stays hidden until shown.
 			GameObject popupGO = popupHolder.GetComponentInChildren<NoInternetPopupController> (true).gameObject;

@@ -105,6 +105,7 @@ public class SharingManager : MonoBehaviour {
 
 		Debug.Log ("Call delegate");
 		callback (screenShot.EncodeToPNG ());
+		Destroy (screenShot);
 		Debug.Log ("Completed");
 
 		onCompleted ();

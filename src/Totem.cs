@@ -81,6 +81,8 @@ public class Totem : UnityEngine.MonoBehaviour {
 	public int animationState = -2;
 
 	public bool animated = false;
+
+	private Coroutine restoring;
 	
 	/// <summary>
 	/// Shared across all totems and loaded once by the first Start. Keys are totem types 0 to 4,
@@ -314,9 +316,11 @@ public class Totem : UnityEngine.MonoBehaviour {
 				
 				animator.Play(stateNames[state], -1, 0f);
 				// Reverts after the length of the first clip in the controller, not the clip for
-				// this state. A later state change turns animated off, so a stale timer does not
-				// reset it.
-				StartCoroutine(restoreState(animator.runtimeAnimatorController.animationClips[0].length));
+				// this state. A later animated state stops this timer and starts its own.
+				if (restoring != null) {
+					StopCoroutine(restoring);
+				}
+				restoring = StartCoroutine(restoreState(animator.runtimeAnimatorController.animationClips[0].length));
 			}
 		}
 	}

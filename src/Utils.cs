@@ -92,7 +92,7 @@ public static class Utils {
 		if (value.Contains(".")) {
 			// изменение float
 			float floatValue = PlayerPrefs.GetFloat(key, 0f);
-			float floatDelta = float.Parse(value);
+			float floatDelta = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 			floatValue = (relative) ? floatValue + floatDelta : floatDelta;
 			PlayerPrefs.SetFloat(key, floatValue);
 		} else {

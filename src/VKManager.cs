@@ -169,6 +169,12 @@ public class VKManager : MonoBehaviour {
 
 		Debug.Log(www.text);
 
+		string error = extractStringParamFromResponse(www.text, "error_msg", www.error);
+		if (string.IsNullOrEmpty(error) == false) {
+			handleVKError("shareTextCR", "www", error);
+			yield break;
+		}
+
 		Alert.alert("VK share action", "Action completed successfully");
 	}
 	
@@ -185,6 +191,12 @@ public class VKManager : MonoBehaviour {
 		Debug.Log("Response: ");
 		
 		Debug.Log(www.text);
+
+		string error = extractStringParamFromResponse(www.text, "error_msg", www.error);
+		if (string.IsNullOrEmpty(error) == false) {
+			handleVKError("shareTextAndLinkCR", "www", error);
+			yield break;
+		}
 
 		Alert.alert("VK share action", "Action completed successfully");
 	}
@@ -210,6 +222,10 @@ public class VKManager : MonoBehaviour {
 		string getServerResponse = System.Text.Encoding.ASCII.GetString(getServerRequest.bytes);
 		Debug.Log(getServerRequest);
 		string uploadURL = extractStringParamFromResponse(getServerResponse, "upload_url", null);
+		if (uploadURL == null) {
+			handleVKError("sharePhotoCR", "getServerRequest", getServerResponse);
+			yield break;
+		}
 		// The JSON escapes slashes as "\/", and the regex extraction leaves them in, so they are
 		// turned back into '/' before the URL is used.
 		uploadURL = uploadURL.Replace("\\/", "/");
@@ -278,8 +294,10 @@ public class VKManager : MonoBehaviour {
 		WWW postPhotoRequest = new WWW(postURL);
 		yield return postPhotoRequest;
 		
-		if (string.IsNullOrEmpty(postPhotoRequest.error) == false) {
-			handleVKError("sharePhotoCR", "postPhotoRequest", postPhotoRequest.error);
+		string postError = extractStringParamFromResponse(postPhotoRequest.text, "error_msg", postPhotoRequest.error);
+		if (string.IsNullOrEmpty(postError) == false) {
+			handleVKError("sharePhotoCR", "postPhotoRequest", postError);
+			yield break;
 		}
 
 		Debug.Log("Response: ");

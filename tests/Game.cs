@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -97,5 +98,16 @@ class Game {
 
 	internal static void noErrors () {
 		Assert.Empty (Runtime.errors);
+	}
+
+	/// <summary>Runs the steps on a phone set to a culture that writes "1,5" and "12.30".</summary>
+	internal static void inFinnish (Action steps) {
+		CultureInfo before = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo ("fi-FI");
+		try {
+			steps ();
+		} finally {
+			CultureInfo.CurrentCulture = before;
+		}
 	}
 }

@@ -74,6 +74,14 @@ public class LeaderBoardTests : IDisposable {
 		g = new Game ("Scenes/LeaderBoard", true).run ("wait 0.5");
 		Assert.Equal (range (106, 130), rows ());
 		Assert.Contains ("RowHighlight: [", g.run ("show").output ());
+		// A player with no score stands after the last one; with no scores at all no league opens.
+		Game.players (Enumerable.Range (1, 150).Select (r => "id=p" + r + ";name=Player " + r + ";score=" + (1000 - r)).Concat (new[] { "id=local;name=Me" }));
+		new Game ("Scenes/LeaderBoard", true).run ("wait 0.5");
+		Assert.Equal (range (126, 150), rows ());
+		Game.players (new[] { "id=local;name=Me" });
+		new Game ("Scenes/LeaderBoard", true, (LeaderBoardManager.PREV_LEAGUE_PARAM_KEY, 2)).run ("wait 0.5");
+		Assert.Empty (board.leagues);
+		Assert.DoesNotContain (board.leagueButtons, b => b.interactable);
 		Game.noErrors ();
 	}
 

@@ -49,7 +49,8 @@ public class OnlineTests : IDisposable {
 	[Fact]
 	public void theAchievementsScreenImportsOnceReportsOnceAndListsNewestFirst () {
 		players ("achievements=YOUR_ACHIEVEMENT_ID_01@1600000000000,YOUR_ACHIEVEMENT_ID_33@1700000000000");
-		Game g = new Game ("Scenes/StartScreen", true, ("YOUR_ACHIEVEMENT_ID_49.date", "01.01.2024 10:00")).run ("wait 0.2", "send StartScreen onAchievementsClick", "wait 0.2");
+		Game g = new Game ("Scenes/StartScreen", true, ("YOUR_ACHIEVEMENT_ID_49.date", "01.01.2024 10:00")).run ("wait 0.2");
+		Game.inFinnish (() => g.run ("send StartScreen onAchievementsClick", "wait 0.2"));
 		var names = Runtime.allObjects ().Where (o => o.name == "AchievementName").Select (o => o.GetComponent<Text> ().text).ToList ();
 		Assert.Equal (new[] { "Mark of Persistence I", "Distinction 20+ I", "Red Medal I" }, names);
 		string screen = g.run ("show").output ();
@@ -113,7 +114,7 @@ public class OnlineTests : IDisposable {
 		Assert.Equal (3, board.displayedLeague);
 		Assert.Equal ("LeagueButtons_" + board.getLeagueButtonIndex (5, AndroidLeaderboardManager.LEAGUE_STATE_INACTIVE), board.leagueButtons [5].image.sprite.name);
 		players ("score=", 300, 200);
-		new Game ("Scenes/StartScreen", true).run ("wait 0.2", "send GameManager loadLeaderBoard", "wait 0.5");
+		new Game ("Scenes/StartScreen", true, (AndroidLeaderboardManager.PREV_LEAGUE_PARAM_KEY, 2)).run ("wait 0.2", "send GameManager loadLeaderBoard", "wait 0.5");
 		Assert.Equal ("Вы еще не отправили рекорд", text ("PlayerScore"));
 		Assert.Equal (string.Empty, text ("Rank"));
 		Game.noErrors ();

@@ -110,6 +110,12 @@ public class RoundTests {
 		g.run ("send Totem1_0 OnMouseDown", "send Totem1_0 OnMouseDown", "wait 3");
 		Assert.Equal (1, stat ("achievements.figures.vline"));
 		Assert.Equal (10 - 4 + 1 + 3, game.moves);
+		// Both kinds of line once the second line medal is reached win the third; a present stat passes EXISTS.
+		AchievementsManager achievements = Game.find<AchievementsManager> ("AchievementsManager");
+		Game.find<StatsManager> ("Stats").setStat ("achievements.figures.line", 51);
+		Assert.Contains ("YOUR_ACHIEVEMENT_ID_32", achievements.checkAchievements ().Select (a => a.achievementId));
+		Assert.True (achievements.checkAchievementRule (new AchievementRule ("achievements.figures.quad", 0, AchievementRule.OPERATION_EXISTS)));
+		Assert.False (achievements.checkAchievementRule (new AchievementRule ("achievements.figures.quad", 0, AchievementRule.OPERATION_EXISTS, true)));
 	}
 
 	[Fact]
@@ -178,7 +184,9 @@ public class RoundTests {
 		// A group at the far side keeps a move on the board while the destroyed columns refill; the
 		// second group goes 2 s after the first, before the first one's refill lands.
 		paint (cells (0, 0, 1, 4).Concat (cells (2, 0, 2, 1)).Concat (cells (4, 7, 2, 1)).ToArray ());
-		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 2", "send Totem2_0 OnMouseDown", "send Totem2_0 OnMouseDown", "wait 0.5", "pause");
+		g.run ("send Totem0_0 OnMouseDown", "send Totem0_0 OnMouseDown", "wait 2", "send Totem2_0 OnMouseDown", "send Totem2_0 OnMouseDown", "wait 0.5");
+		// The falling pieces are saved where the decimal point is a comma.
+		Game.inFinnish (() => g.run ("pause"));
 		float score = game.score;
 		g = new Game (g.data, "Scenes/MainScene", true).run ("wait 4");
 		Assert.Equal (48, game.totems.Cast<Totem> ().Where (t => t != null).Distinct ().Count ());

@@ -177,6 +177,10 @@ public class ScreenTests {
 		g.run ("send MovesDisplay onMovesButtonClick");
 		Assert.Equal (10, Game.find<GameController> ("GameController").moves);
 		Assert.Contains ("[alert] No connection", g.output ());
+		// A popup holder with no no-internet popup under it falls back to the alert too.
+		new GameObject ("PopupHolder").tag = NoInternetPopupController.POPUP_HOLDER_TAG;
+		g.run ("send MovesDisplay onMovesButtonClick");
+		Assert.Contains ("[alert] No connection", g.output ());
 	}
 
 	[Fact]

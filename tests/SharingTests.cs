@@ -47,10 +47,23 @@ public class SharingTests {
 		g.run ("wait 0.2");
 		Assert.Equal (new[] { "text only", "text and link", "a photo" }, VkApi.posts.Skip (2).Select (p => p ["message"]));
 		Assert.Equal ("http://example.org", VkApi.posts [3] ["attachments"]);
+		g.output ();
+		// The token expires after the photo is saved, before the wall post: the post fails and says so.
+		vk.sharePhoto ("cut off", null);
+		for (int frame = 0; frame < 60 && VkApi.savedPhotos.Count < 4; frame++) {
+			g.run ("wait 0.01");
+		}
 		VkApi.logout ();
 		vk.sharePhoto ("refused", null);
+		vk.shareText ("refused");
+		vk.shareTextAndLink ("refused", "http://example.org");
 		g.run ("wait 0.2");
-		Assert.Contains ("[alert] VK share action ERROR: (x)VKError: 401 Unauthorized at getServerRequest at sharePhotoCR", g.output ());
+		string screen = g.output ();
+		Assert.Contains ("[alert] VK share action ERROR: (x)VKError: User authorization failed at postPhotoRequest at sharePhotoCR", screen);
+		Assert.Contains ("[alert] VK share action ERROR: (x)VKError: 401 Unauthorized at getServerRequest at sharePhotoCR", screen);
+		Assert.Contains ("[alert] VK share action ERROR: (x)VKError: User authorization failed at www at shareTextCR", screen);
+		Assert.Contains ("[alert] VK share action ERROR: (x)VKError: User authorization failed at www at shareTextAndLinkCR", screen);
+		Assert.DoesNotContain ("Action completed successfully", screen);
 		vk.logout ();
 		Assert.False (vk.isAuthenticated ());
 	}

@@ -55,7 +55,7 @@ public class StoreTests {
 	public void aPaidAmuletAppliesItsBonusesAndOnlyANonConsumableIsGreyed () {
 		openStore (true, (GameController.START_MOVES_COUNT_PARAM_KEY, 10));
 		IAPManager iap = Game.find<IAPManager> ("StorePopup");
-		Assert.True (iap.onPurchase (fury));
+		Game.inFinnish (() => Assert.True (iap.onPurchase (fury)));
 		Assert.Equal (12, PlayerPrefs.GetInt (GameController.START_MOVES_COUNT_PARAM_KEY));
 		Assert.Equal (0.5f, PlayerPrefs.GetFloat ("net.prilenix.totemos.score.multiplier.red"));
 		Assert.Equal (1, PlayerPrefs.GetInt ("net.prilenix.totemos." + fury + ".purchased"));
