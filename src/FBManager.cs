@@ -175,13 +175,8 @@ public class FBManager : MonoBehaviour {
 		Debug.Log ("onLoggedIn()");
 		// Even without a login result the photo is still posted, using whatever token is held.
 		if (result != null) {
-			var dict = result.ResultDictionary;
-			
 			Debug.Log ("GET TOKEN");
-			object accessToken;
-			if (dict.TryGetValue ("access_token", out accessToken)) {
-				token = (string)accessToken;
-			}
+			handleLogin (result);
 			Debug.Log ("TOKEN GOT");
 		} else {
 			Debug.Log("EMPTY RESULT");
