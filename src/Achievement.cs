@@ -35,7 +35,7 @@ public class Achievement {
     /// achievement.
     /// </summary>
     public Achievement(string achievementId, string achievementNameKey, List<AchievementRule> rules, string parameters, string bonusKey, string descriptionKey,
-                        string section, int spriteIndex = 0, bool isAchieved = true) {
+                        string section, int spriteIndex = 0, bool reportable = true) {
         this.achievementId = achievementId;
         this.achievementNameKey = achievementNameKey;
         this.rules = rules;
@@ -44,7 +44,7 @@ public class Achievement {
         this.descriptionKey = descriptionKey;
         this.imageName = section;
         this.imageIdx = spriteIndex;
-        this.reportable = isAchieved;
+        this.reportable = reportable;
 
         // Display texts are looked up once here, so they stay in the language active at
         // construction time.

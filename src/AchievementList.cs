@@ -18,7 +18,7 @@ public class AchievementList {
 	/// Keys are matched as plain strings, so a change in spelling or case makes them a different
 	/// key. Most "score.multiplier" values are fractions such as 0.05 or 0.30, while the group
 	/// distinctions use whole numbers 2 to 5 and league6 uses 0. How the two scales combine is set
-	/// by the code that reads these strings. Entries that pass isAchieved leave it false
+	/// by the code that reads these strings. Entries that pass reportable leave it false
 	/// explicitly, and the rest take the constructor default, which is not shown in this file.
 	/// Entries in "Marks" with no spriteIndex also fall back to that default.
 	/// </summary>
@@ -615,7 +615,7 @@ public class AchievementList {
 			"league6DescriptionAndroid",
 			section : "Leagues",
             spriteIndex : 0,
-            isAchieved : false
+            reportable : false
 		),
 		new Achievement(
 			"league5",
@@ -628,7 +628,7 @@ public class AchievementList {
 			"league5DescriptionAndroid",
 			section : "Leagues",
             spriteIndex : 1,
-            isAchieved : false
+            reportable : false
 		),
 		new Achievement(
 			"league4",
@@ -641,7 +641,7 @@ public class AchievementList {
 			"league4DescriptionAndroid",
 			section : "Leagues",
             spriteIndex : 2,
-            isAchieved : false
+            reportable : false
 		),
 		new Achievement(
 			"league3",
@@ -654,7 +654,7 @@ public class AchievementList {
 			"league3DescriptionAndroid",
 			section : "Leagues",
             spriteIndex : 3,
-            isAchieved : false
+            reportable : false
 		),
 		new Achievement(
 			"league2",
@@ -667,7 +667,7 @@ public class AchievementList {
 			"league2DescriptionAndroid",
 			section : "Leagues",
             spriteIndex : 4,
-            isAchieved : false
+            reportable : false
 		),
 		new Achievement(
 			"league1",
@@ -680,7 +680,7 @@ public class AchievementList {
 			"league1DescriptionAndroid",
 			section : "Leagues",
             spriteIndex : 5,
-            isAchieved : false
+            reportable : false
 		),
 		new Achievement(
 			"YOUR_ACHIEVEMENT_ID_49",

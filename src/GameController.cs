@@ -77,7 +77,7 @@ public class GameController : MonoBehaviour
 	public TutorialController tutorial;
 
 	private Dictionary<int, float> typeMultipliers;
-	private Dictionary<int, float> groipSizeMultipliers;
+	private Dictionary<int, float> groupSizeMultipliers;
 	private float leagueMultiplier;
 	private int prevHighScore;
 
@@ -155,10 +155,10 @@ public class GameController : MonoBehaviour
 			var multiplier = PlayerPrefs.GetFloat ("net.prilenix.totemos.score.multiplier." + StatsManager.totemTypeColorMapping [i], 0);
 			typeMultipliers.Add (i, multiplier);
 		}
-		groipSizeMultipliers = new Dictionary<int, float> ();
+		groupSizeMultipliers = new Dictionary<int, float> ();
 		foreach (int sz in StatsManager.groupSizes) {
 			var multiplier = PlayerPrefs.GetFloat ("net.prilenix.totemos.score.multiplier.group" + sz + "plus", 1);
-			groipSizeMultipliers.Add (sz, multiplier);
+			groupSizeMultipliers.Add (sz, multiplier);
 		}
 		leagueMultiplier = PlayerPrefs.GetFloat ("net.prilenix.totemos.score.multiplier.league", 0);
 
@@ -328,9 +328,9 @@ public class GameController : MonoBehaviour
 		};
 		var current = new Vector2i (totem.posX, totem.posY);
 		for (int i = 0; i < checkPositions.Length; i++) {
-			Totem between = getTotem (current + checkPositions [i]);
-			if (between != null && between.type == totem.type)
-				result.Add (between);
+			Totem sibling = getTotem (current + checkPositions [i]);
+			if (sibling != null && sibling.type == totem.type)
+				result.Add (sibling);
 		}
 		Totem[] resultArray = new Totem[result.Count];
 		result.CopyTo (resultArray, 0);
@@ -676,7 +676,7 @@ public class GameController : MonoBehaviour
 		Debug.Log ("score2: " + score);
 		var size = statsManager.findGroupSize (count);
 		if (size > 0) {
-			var multi = groipSizeMultipliers [size];
+			var multi = groupSizeMultipliers [size];
 			score *= multi;
 			Debug.Log ("Group " + count + " (" + size + "+) multiplier " + multi);
 		}

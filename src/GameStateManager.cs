@@ -100,10 +100,10 @@ public class GameStateManager {
 		List<Totem> totems = new List<Totem>();
 		Totem totem;
 		Totem[,] totemArray = game.totems;
-		int rowsCount = totemArray.GetLength(0);
-		int colsCount = totemArray.GetLength(1);
-		for (int i = 0; i < rowsCount; i++) {
-			for (int j = 0; j < colsCount; j++) {
+		int colsCount = totemArray.GetLength(0);
+		int rowsCount = totemArray.GetLength(1);
+		for (int i = 0; i < colsCount; i++) {
+			for (int j = 0; j < rowsCount; j++) {
 				totem = totemArray[i, j];
 				// A piece that moved down may still stand in the cell it left; it is written at its own cell only.
 				if (totem != null && !totem.destroyed && totem.posY == j) {
@@ -118,10 +118,10 @@ public class GameStateManager {
 		List<Totem> totems = new List<Totem>();
 		Totem totem;
 		Totem[,] totemArray = game.newTotems;
-		int rowsCount = totemArray.GetLength(0);
-		int colsCount = totemArray.GetLength(1);
-		for (int i = 0; i < rowsCount; i++) {
-			for (int j = 0; j < colsCount; j++) {
+		int colsCount = totemArray.GetLength(0);
+		int rowsCount = totemArray.GetLength(1);
+		for (int i = 0; i < colsCount; i++) {
+			for (int j = 0; j < rowsCount; j++) {
 				totem = totemArray[i, j];
 				if (totem != null) {
 					totems.Add(totem);

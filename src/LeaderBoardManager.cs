@@ -395,14 +395,14 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
         if (parameters.ContainsKey("consumable.bonus.moves")) {
             // A flag per league keeps the bonus moves from being added again when the player comes
             // back to a league.
-            string count1LevelParamKey = "net.prilenix.totemos.consumable.bonus.moves" + league + ".applied";
-            int count1Applied = PlayerPrefs.GetInt(count1LevelParamKey, 0);
-            if (count1Applied != 1) {
+            string flagKey = "net.prilenix.totemos.consumable.bonus.moves" + league + ".applied";
+            int bonusApplied = PlayerPrefs.GetInt(flagKey, 0);
+            if (bonusApplied != 1) {
                 // Defaults to 10 when no start move count is stored.
                 int startMovesCount = PlayerPrefs.GetInt(GameController.START_MOVES_COUNT_PARAM_KEY, 10);
                 startMovesCount += int.Parse(parameters["consumable.bonus.moves"]);
                 PlayerPrefs.SetInt(GameController.START_MOVES_COUNT_PARAM_KEY, startMovesCount);
-                PlayerPrefs.SetInt(count1LevelParamKey, 1);
+                PlayerPrefs.SetInt(flagKey, 1);
                 PlayerPrefs.SetInt(GameController.START_MOVES_COUNT_PARAM_KEY + ".initialized", 1);
             }
         }

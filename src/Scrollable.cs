@@ -102,15 +102,15 @@ public class Scrollable : MonoBehaviour {
 		int cycleIndex = itemsOnScreen/2;
 		// The offset is half an item for an odd number of visible items and a whole item for an
 		// even number.
-		float oroginal = itemsOnScreen % 2 == 1 ? 0.5f : 1f;
+		float offset = itemsOnScreen % 2 == 1 ? 0.5f : 1f;
 		float dy = 0;
 
 		if (0 == position) {
-			dy = (idx-(oroginal -1))*itemHeight;
+			dy = (idx-(offset -1))*itemHeight;
 		} else {
 			// Shifts by half a screen of items up or down; for example 5 visible items and
 			// position 1 add 2 item heights.
-			dy = (idx - oroginal+cycleIndex*position)*itemHeight;
+			dy = (idx - offset+cycleIndex*position)*itemHeight;
 		}
 
 		Vector3 pos = transform.localPosition;
