@@ -121,10 +121,10 @@ public class AchievementsManager : MonoBehaviour {
                 else if (key.Equals(BONUS_MOVES)) {
                     // The first bonus seeds the start moves with 10, so a reward of 5 gives 15.
                     if (PlayerPrefs.GetInt(GameController.START_MOVES_COUNT_PARAM_KEY + ".initialized", 0) == 0) {
-                        PlayerPrefs.SetInt(GameController.START_MOVES_COUNT_PARAM_KEY, 10);
+                        PlayerPrefs.SetInt(GameController.START_MOVES_COUNT_PARAM_KEY, GameController.DEF_START_MOVES);
                         PlayerPrefs.SetInt(GameController.START_MOVES_COUNT_PARAM_KEY + ".initialized", 1);
                     }
-                    int movesCounter = PlayerPrefs.GetInt(GameController.START_MOVES_COUNT_PARAM_KEY, 10);
+                    int movesCounter = PlayerPrefs.GetInt(GameController.START_MOVES_COUNT_PARAM_KEY, GameController.DEF_START_MOVES);
                     movesCounter += int.Parse(rewardParams[BONUS_MOVES]);
                     PlayerPrefs.SetInt(GameController.START_MOVES_COUNT_PARAM_KEY, movesCounter);
                 }

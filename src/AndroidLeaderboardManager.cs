@@ -254,7 +254,7 @@ public class AndroidLeaderboardManager : MonoBehaviour
             if (bonusApplied != 1)
             {
                 // When no value is stored, the start moves count begins from 10.
-                int bonusMovesCount = PlayerPrefs.GetInt(GameController.START_MOVES_COUNT_PARAM_KEY, 10);
+                int bonusMovesCount = PlayerPrefs.GetInt(GameController.START_MOVES_COUNT_PARAM_KEY, GameController.DEF_START_MOVES);
                 bonusMovesCount += int.Parse(attrsData["consumable.bonus.moves"]);
                 PlayerPrefs.SetInt(GameController.START_MOVES_COUNT_PARAM_KEY, bonusMovesCount);
                 PlayerPrefs.SetInt(flagKey, 1);

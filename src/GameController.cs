@@ -203,7 +203,7 @@ public class GameController : MonoBehaviour
 					if (totem == null || totem.markedToDestroy || totem.animationSet) {
 						continue;
 					}
-					int animationState = Random.Range (0, 3);
+					int animationState = Random.Range (Totem.MIN_RANDOM_STATE, Totem.MAX_RANDOM_STATE);
 					bool grouped = setGroupState (totem, totem, true);
 					if (grouped) {
 						groups.Add (totem);
@@ -224,7 +224,7 @@ public class GameController : MonoBehaviour
 	public void resetAnimatedGroup ()
 	{
 		foreach (Totem totem in animated) {
-			totem.setState (-2);
+			totem.setState (Totem.TOTEM_STATE_NORMAL);
 			totem.animationSet = false;
 			totem.animateGroup = false;
 		}
@@ -553,7 +553,7 @@ public class GameController : MonoBehaviour
 						found = true;
 						group.start = new Vector2i (j, i);
 						group.length = 1;
-						group.orientation = 1;
+						group.orientation = LinearGroup.LINE_ORIENTATION_HORIZONTAL;
 						group.end = new Vector2i (j, i);
 					} else {
 						group.length++;
@@ -582,7 +582,7 @@ public class GameController : MonoBehaviour
 						found = true;
 						group.start = new Vector2i (j, i);
 						group.length = 1;
-						group.orientation = 2;
+						group.orientation = LinearGroup.LINE_ORIENTATION_VERTICAL;
 						group.end = new Vector2i (j, i);
 					} else {
 						group.length++;
@@ -621,7 +621,7 @@ public class GameController : MonoBehaviour
 			Debug.Log ("Check angle");
 			var groupH = linearGroupsH [0];
 			var groupV = linearGroupsV [0];
-			if (groupH.length >= 2 && groupV.length >= 2) {
+			if (groupH.length >= StatsManager.MIN_ANGLE_LENGTH && groupV.length >= StatsManager.MIN_ANGLE_LENGTH) {
 				Debug.Log ("Length OK");
 				Debug.Log (groupH.start);
 				Debug.Log (groupH.end);
@@ -638,7 +638,7 @@ public class GameController : MonoBehaviour
 			}		
 		} else if (linearGroupsH.Count == linearGroupsV.Count && (linearGroupsH.Count * linearGroupsV.Count) == count) {
 			var size = linearGroupsH [0].length;
-			if (size >= 2) {
+			if (size >= StatsManager.MIN_QUAD_LENGTH) {
 				var valid = true;
 				foreach (var gr in linearGroupsH) {
 					if (gr.length != size) {

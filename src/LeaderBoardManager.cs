@@ -161,7 +161,7 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
             requestSelectedPages();
             // When a page is loaded above, the row index moves down by pageSize.
             int scrollToPos = pos % pageSize + (page > 0 ? pageSize : 0);
-            scrollable.scrollTo(scrollToPos, 0);
+            scrollable.scrollTo(scrollToPos, Scrollable.POSITION_CENTER);
         } else {
             Debug.Log("ANOTHER LEAGUE");
             pagesOnScreen.x = 0;
@@ -170,7 +170,7 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
                 pagesOnScreen.y = 1;
             }
             requestSelectedPages();
-            scrollable.scrollTo(1, 1);
+            scrollable.scrollTo(1, Scrollable.POSITION_TOP);
         }
     }
 
@@ -259,14 +259,14 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
             changePage(SCROLL_DIR_UP);
             // After the window shifts up, the view jumps one page down so the rows already in view
             // stay under the finger.
-            scrollable.scrollTo(pageSize, 1);
+            scrollable.scrollTo(pageSize, Scrollable.POSITION_TOP);
         }
     }
 
     public void onBottomReached() {
         if (pagesOnScreen.y != pagesCount - 1 && canChangePage) {
             changePage(SCROLL_DIR_DOWN);
-            scrollable.scrollTo(pageSize, -1);
+            scrollable.scrollTo(pageSize, Scrollable.POSITION_BOTTOM);
         }
     }
 
@@ -399,7 +399,7 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
             int bonusApplied = PlayerPrefs.GetInt(flagKey, 0);
             if (bonusApplied != 1) {
                 // Defaults to 10 when no start move count is stored.
-                int startMovesCount = PlayerPrefs.GetInt(GameController.START_MOVES_COUNT_PARAM_KEY, 10);
+                int startMovesCount = PlayerPrefs.GetInt(GameController.START_MOVES_COUNT_PARAM_KEY, GameController.DEF_START_MOVES);
                 startMovesCount += int.Parse(parameters["consumable.bonus.moves"]);
                 PlayerPrefs.SetInt(GameController.START_MOVES_COUNT_PARAM_KEY, startMovesCount);
                 PlayerPrefs.SetInt(flagKey, 1);

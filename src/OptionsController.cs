@@ -49,7 +49,7 @@ public class OptionsController : MonoBehaviour {
 		musicIndicator.SetActive (!musicOn);
 
 		// The start-moves setting defaults to 10 when nothing is stored.
-		startMoves = PlayerPrefs.GetInt (GameController.START_MOVES_COUNT_PARAM_KEY, 10);
+		startMoves = PlayerPrefs.GetInt (GameController.START_MOVES_COUNT_PARAM_KEY, GameController.DEF_START_MOVES);
 		startMovesText.text = "" + startMoves;
 	}
 
@@ -117,7 +117,7 @@ public class OptionsController : MonoBehaviour {
 	/// </summary>
 	public void onStartMovesChange(int dir){
 		if (dir == 0) {
-			startMoves = 10;
+			startMoves = GameController.DEF_START_MOVES;
 			startMovesText.text = ""+startMoves;
 		} else {
 			startMoves += dir;

@@ -105,7 +105,7 @@ public class Scrollable : MonoBehaviour {
 		float offset = itemsOnScreen % 2 == 1 ? 0.5f : 1f;
 		float dy = 0;
 
-		if (0 == position) {
+		if (position == POSITION_CENTER) {
 			dy = (idx-(offset -1))*itemHeight;
 		} else {
 			// Shifts by half a screen of items up or down; for example 5 visible items and

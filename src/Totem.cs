@@ -78,7 +78,7 @@ public class Totem : UnityEngine.MonoBehaviour {
 	
 	public Animator animator = null;
 	
-	public int animationState = -2;
+	public int animationState = TOTEM_STATE_NORMAL;
 
 	public bool animated = false;
 
