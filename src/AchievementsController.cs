@@ -85,7 +85,7 @@ public class AchievementsController : MonoBehaviour
 
     private void addAchievement(Achievement achievement)
     {
-        GameObject instantiated = (GameObject)Instantiate(itemPrefab, achievementsContainer);
+        GameObject instantiated = Instantiate(itemPrefab, achievementsContainer);
         AchievementsItemController itemController = instantiated.GetComponent<AchievementsItemController>();
         itemController.init(achievement);
         setImage(achievement, itemController);

@@ -49,7 +49,7 @@ public class AchievementsManager : MonoBehaviour {
 		Debug.Log ("checkAchievementRule");
 		Debug.Log (rule);
 		if (!statsManager.achievementStats.ContainsKey(rule.field)) {
-			if (Equals (AchievementRule.OPERATION_EXISTS, rule.operation)) {
+			if (rule.operation == AchievementRule.OPERATION_EXISTS) {
 				Debug.Log ("No field, operation=EXISTS");
 				return rule.invert;
 			} else {

@@ -188,7 +188,7 @@ public class AndroidLeaderboardManager : MonoBehaviour
     private uint getLeagueSize()
     {
         // Example: 20 players gives 3; under six players every league holds one player.
-        return (uint)(getPlayersCount() >= LEAGUES_COUNT ? (int) getPlayersCount() / LEAGUES_COUNT : 1);
+        return (uint)(getPlayersCount() >= LEAGUES_COUNT ? getPlayersCount() / LEAGUES_COUNT : 1);
     }
 
     /// <summary>

@@ -262,7 +262,7 @@ public class GameController : MonoBehaviour
 
 	public Totem generateNewTotem (int x, int y, int idx, bool restore)
 	{
-		var totemObject = GameObject.Instantiate (totemPrefab) as GameObject;
+		var totemObject = GameObject.Instantiate (totemPrefab);
 		var totem = totemObject.GetComponent<Totem> ();
 		totem.transform.parent = wall;
 
@@ -630,7 +630,6 @@ public class GameController : MonoBehaviour
 				if (groupH.start.Equals (groupV.start)
 				    || groupH.end.Equals (groupV.start)
 				    || groupH.end.Equals (groupV.end)
-					|| groupH.end.Equals (groupV.end)
 					|| groupH.start.Equals (groupV.end)) {
 					Debug.Log ("ends match");
 					figure = "angle";
@@ -801,7 +800,7 @@ public class GameController : MonoBehaviour
 		Debug.Log ("****Achievements****");
 		foreach (var e in list) {
 			Debug.Log (e.achievementName);
-			var img = GameObject.Instantiate (achievementPrefab) as GameObject;
+			var img = GameObject.Instantiate (achievementPrefab);
 			img.transform.SetParent (roundResultsAchievements.achievements, false);
 			img.GetComponent<Image> ().sprite = achievementImageProvider.getImage (e.imageName, e.imageIdx);
 		}
@@ -856,8 +855,7 @@ public class GameController : MonoBehaviour
 		// State is saved before the pause popup opens, so an app kill while paused keeps the
 		// board.
 		if (paused) {
-			var stateManager = new GameStateManager (this);
-			stateManager.saveState ();
+			new GameStateManager (this).saveState ();
 			stateSaved = true;
 			onPauseClick ();
 		}

@@ -216,7 +216,7 @@ public class LeaderBoardManager : MonoBehaviour, ScrollListener {
         // asks only for the rows that are left.
         uint end = (uint) (start + pageSize * (endPage - startPage + 1));
         uint max = currentLeague.startPos + currentLeague.count - 1;
-        end = end <= max ? end : max + (uint) 1;
+        end = end <= max ? end : max + 1;
         uint count = end - start;
         Debug.Log("REQUEST PLAYERS: " + start + " " + count);
         leaderBoardProvider.getPlayers(start, count);

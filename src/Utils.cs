@@ -67,7 +67,7 @@ public static class Utils {
 				// can carry '=' and ';'.
 				key = (key != null) ? key.Replace("&equals&", "=").Replace("&semicolon&", ";") : key;
 				value = (value != null) ? value.Replace("&equals&", "=").Replace("&semicolon&", ";") : value;
-				paramsDict.Add(key, (value != null) ? value : null);
+				paramsDict.Add(key, value);
 			}
 		}
 		return paramsDict;
