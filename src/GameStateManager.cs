@@ -75,14 +75,14 @@ public class GameStateManager {
 		if ( totem == null) {
 			return "null";
 		} else {
-			Dictionary<string, string> pt = new Dictionary<string, string> ();
-			pt.Add ("type", "" + totem.type);
-			pt.Add ("posX", "" + totem.posX);
-			pt.Add ("posY", "" + totem.posY);
-			pt.Add ("state", "" + state);
-			pt.Add ("px", totem.transform.position.x.ToString (CultureInfo.InvariantCulture));
-			pt.Add ("py", totem.transform.position.y.ToString (CultureInfo.InvariantCulture));
-			return Utils.paramsToStr (pt);
+			Dictionary<string, string> fields = new Dictionary<string, string> ();
+			fields.Add ("type", "" + totem.type);
+			fields.Add ("posX", "" + totem.posX);
+			fields.Add ("posY", "" + totem.posY);
+			fields.Add ("state", "" + state);
+			fields.Add ("px", totem.transform.position.x.ToString (CultureInfo.InvariantCulture));
+			fields.Add ("py", totem.transform.position.y.ToString (CultureInfo.InvariantCulture));
+			return Utils.paramsToStr (fields);
 		}
 	}
 
@@ -185,8 +185,8 @@ public class GameStateManager {
 	private string statsToStr(Dictionary<string, long> stats) {
 		string res = string.Empty;
 		foreach (string key in stats.Keys) {
-			string ns = key + "=" + stats [key] + ";";
-			res += ns;
+			string nextStat = key + "=" + stats [key] + ";";
+			res += nextStat;
 		}
 		return res.TrimEnd (';');
 	}
